@@ -38,7 +38,7 @@ namespace GenericsPlus
 			nl.RemoveAll(predicate);
 			return(nl);
 		}
-		public T rotate(bool front_to_back)
+		public T rotate(bool front_to_back = true)
 		{
 			// The list must not be empty; this[0] returns default and RemoveAt(0) throws. The flag
 			// is not read.

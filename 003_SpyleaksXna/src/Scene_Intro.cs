@@ -56,7 +56,7 @@ namespace Spyleaks_Xna
             Globals.data_templates = Cache.load_data<RPG.Map>("Data/Map001");
             Globals.data_animations = Cache.load_data<RPG.Animation[]>("Data/Animations");
             Globals.data_common_events = Cache.load_data<RPG.CommonEvent[]>("Data/CommonEvents");
-            Globals.data_system = Cache.load_data<RPG.System>("Data/System");
+            Globals.data_system = Cache.load_data<RGSS_XNA.RPG.System>("Data/System");
         }
 
         void Write<T>(T item, string name)  where T : IBinarizable

@@ -1,0 +1,8 @@
+namespace MathParserNet
+{
+    public enum ReturnType
+    {
+        Integer,
+        Double
+    }
+}

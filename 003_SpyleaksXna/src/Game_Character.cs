@@ -1008,5 +1008,12 @@ namespace Spyleaks_Xna {
 		public void use_visibility_as_passability() {
 			this._use_visibility_as_passability = true;
 		}
+
+		public virtual void check_event_trigger_touch(int x, int y) {
+		}
+
+		public object eval(string script) {
+			return Globals.game_map.interpreter.eval(script);
+		}
 	}
 }

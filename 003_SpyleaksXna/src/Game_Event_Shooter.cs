@@ -687,7 +687,7 @@ namespace Spyleaks_Xna
                 break;
             case 3:
                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 192, 0, 4);
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 recoil = 40;
                 break;
             case 4:
@@ -706,7 +706,7 @@ namespace Spyleaks_Xna
                     Globals.game_shootemap.add_enemy_bullet(real_x + (int)(num4 * 24.0 * 8.0), real_y + (int)(num5 * 24.0 * 8.0), (int)(num4 * 4.0), (int)(num5 * 4.0));
                 }
                 recoil = 40;
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 break;
             }
             case 5:
@@ -725,7 +725,7 @@ namespace Spyleaks_Xna
                     recoil = 3;
                     counter++;
                 }
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 break;
             case 6:
                 Globals.game_shootemap.add_enemy_bullet(real_x + 96, real_y + 192, 0, 3);
@@ -743,7 +743,7 @@ namespace Spyleaks_Xna
                     recoil = 11;
                     counter++;
                 }
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 break;
             case 7:
                 Globals.game_shootemap.add_enemy_bullet(real_x + 96, real_y + 192, 0, 3);
@@ -759,7 +759,7 @@ namespace Spyleaks_Xna
                     recoil = 13;
                     counter++;
                 }
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 break;
             case 8:
                 // counter 0-17 sweeps the horizontal bullet speed 2,1,0,-1,-2 and back, two steps
@@ -769,7 +769,7 @@ namespace Spyleaks_Xna
                 {
                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 2, 2);
                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 2, 3);
-                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                     recoil = 5;
                     counter++;
                 }
@@ -779,7 +779,7 @@ namespace Spyleaks_Xna
                     {
                         Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 1, 2);
                         Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 1, 3);
-                        Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                        RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                         recoil = 5;
                         counter++;
                     }
@@ -789,7 +789,7 @@ namespace Spyleaks_Xna
                         {
                             Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 0, 2);
                             Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 0, 3);
-                            Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                            RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                             recoil = 5;
                             counter++;
                         }
@@ -799,7 +799,7 @@ namespace Spyleaks_Xna
                             {
                                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -1, 2);
                                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -1, 3);
-                                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                 recoil = 5;
                                 counter++;
                             }
@@ -809,7 +809,7 @@ namespace Spyleaks_Xna
                                 {
                                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -2, 2);
                                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -2, 3);
-                                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                     recoil = 5;
                                     counter++;
                                 }
@@ -832,7 +832,7 @@ namespace Spyleaks_Xna
                 if (counter == 0 || counter == 8)
                 {
                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 2, 2);
-                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                     recoil = 10;
                     counter++;
                 }
@@ -841,7 +841,7 @@ namespace Spyleaks_Xna
                     if (counter == 1 || counter == 7 || counter == 9 || counter == 15)
                     {
                         Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 1, 2);
-                        Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                        RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                         recoil = 10;
                         counter++;
                     }
@@ -850,7 +850,7 @@ namespace Spyleaks_Xna
                         if (counter == 2 || counter == 6 || counter == 10 || counter == 14)
                         {
                             Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, 0, 2);
-                            Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                            RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                             recoil = 10;
                             counter++;
                         }
@@ -859,7 +859,7 @@ namespace Spyleaks_Xna
                             if (counter == 3 || counter == 5 || counter == 11 || counter == 13)
                             {
                                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -1, 2);
-                                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                 recoil = 10;
                                 counter++;
                             }
@@ -868,7 +868,7 @@ namespace Spyleaks_Xna
                                 if (counter == 4 || counter == 12)
                                 {
                                     Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 144, -2, 2);
-                                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                     recoil = 10;
                                     counter++;
                                 }
@@ -887,7 +887,7 @@ namespace Spyleaks_Xna
                 break;
             case 10:
                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 192, 0, 4);
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 // Five shots 4 frames apart, then a 136-frame rest.
                 if (counter == 4)
                 {
@@ -904,7 +904,7 @@ namespace Spyleaks_Xna
             case 13:
             case 15:
                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y, 0, 3);
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 // These two groups differ only in fire interval: 168 frames or 194 frames. They
                 // fire from the enemy's own position instead of 192 below it.
                 recoil = 167;
@@ -913,7 +913,7 @@ namespace Spyleaks_Xna
             case 14:
             case 16:
                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y, 0, 3);
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 recoil = 193;
                 break;
             case 17:
@@ -924,7 +924,7 @@ namespace Spyleaks_Xna
                 {
                     Globals.game_shootemap.add_enemy_bullet(real_x + 80, real_y + 192, 0, 8);
                     Globals.game_shootemap.add_enemy_bullet(real_x - 80, real_y + 192, 0, 8);
-                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                     recoil = 1;
                     counter++;
                 }
@@ -934,7 +934,7 @@ namespace Spyleaks_Xna
                     {
                         Globals.game_shootemap.add_enemy_bullet(real_x + 80, real_y + 192, 0, 8);
                         Globals.game_shootemap.add_enemy_bullet(real_x - 80, real_y + 192, 0, 8);
-                        Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                        RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                         recoil = 150;
                         counter++;
                     }
@@ -944,7 +944,7 @@ namespace Spyleaks_Xna
                         {
                             Globals.game_shootemap.add_enemy_bullet(real_x + 80, real_y + 192, 1, 4);
                             Globals.game_shootemap.add_enemy_bullet(real_x - 80, real_y + 192, -1, 4);
-                            Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                            RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                             recoil = 3;
                             counter++;
                         }
@@ -954,7 +954,7 @@ namespace Spyleaks_Xna
                             {
                                 Globals.game_shootemap.add_enemy_bullet(real_x + 80, real_y + 192, 2, 4);
                                 Globals.game_shootemap.add_enemy_bullet(real_x - 80, real_y + 192, -2, 4);
-                                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                 recoil = 3;
                                 counter++;
                             }
@@ -964,7 +964,7 @@ namespace Spyleaks_Xna
                                 {
                                     Globals.game_shootemap.add_enemy_bullet(real_x + 80, real_y + 192, 3, 4);
                                     Globals.game_shootemap.add_enemy_bullet(real_x - 80, real_y + 192, -3, 4);
-                                    Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                                    RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                                     recoil = 3;
                                     counter++;
                                 }
@@ -988,7 +988,7 @@ namespace Spyleaks_Xna
                 break;
             default:
                 Globals.game_shootemap.add_enemy_bullet(real_x, real_y + 192, 0, 4);
-                Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
+                RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
                 recoil = 60;
                 break;
             }

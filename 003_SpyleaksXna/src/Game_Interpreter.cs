@@ -477,6 +477,7 @@ namespace Spyleaks_Xna
                                       }
                                       if (this.list[this.index].code == 102) // If next event command is [show options]
                                       {
+                                          this.@params = this.list[this.index].parameters;
                                           this.setup_choices();
                                       }
                                       this.set_message_waiting();
@@ -1069,6 +1070,17 @@ namespace Spyleaks_Xna
                                   return true;
                               }
                               //#------------------------------------------------------------------------------
+                              // * Change Items
+                              //#------------------------------------------------------------------------------
+                              public bool command_126()
+                              {
+                                  int value = this.operate_value((int)this.@params[1], (int)this.@params[2], (int)this.@params[3]);
+                                  int n;
+                                  Globals.game_party._items.TryGetValue((int)this.@params[0], out n);
+                                  Globals.game_party._items[(int)this.@params[0]] = Math.Max(0, Math.Min(99, n + value));
+                                  return true;
+                              }
+                              //#------------------------------------------------------------------------------
                               // * Change Party Member
                               //#------------------------------------------------------------------------------
                               public bool command_129()
@@ -1447,6 +1459,14 @@ namespace Spyleaks_Xna
                                   return true;
                               }
                               //#------------------------------------------------------------------------------
+                              // * Play ME
+                              //#------------------------------------------------------------------------------
+                              public bool command_249()
+                              {
+                                  ((ME)this.@params[0]).play();
+                                  return true;
+                              }
+                              //#------------------------------------------------------------------------------
                               // * Fade Out BGS
                               //#------------------------------------------------------------------------------
                               public bool command_246()
@@ -1635,7 +1655,7 @@ namespace Spyleaks_Xna
         /// Runs a script line by line, matching known commands exactly; a query ending in "?"
         /// returns at once and later lines are not run.
         /// </summary>
-        private object eval(String script)
+        internal object eval(String script)
         {
             String[] lines = script.Split(splitters);
             object value = 0;

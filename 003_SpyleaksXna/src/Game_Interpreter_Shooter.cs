@@ -471,6 +471,7 @@ namespace Spyleaks_Xna
                 // If following event command is show choices
                 if (list[index].code == 102)
                 {
+                    @params = list[index].parameters;
                     setup_choices();
                 }
 
@@ -955,6 +956,18 @@ namespace Spyleaks_Xna
         }
 
         //--------------------------------------------------------------------------
+        // * Change Items
+        //--------------------------------------------------------------------------
+        public bool command_126()
+        {
+            int value = operate_value((int)@params[1], (int)@params[2], (int)@params[3]);
+            int n;
+            Globals.game_party._items.TryGetValue((int)@params[0], out n);
+            Globals.game_party._items[(int)@params[0]] = Math.Max(0, Math.Min(99, n + value));
+            return true;
+        }
+
+        //--------------------------------------------------------------------------
         // * Change Hero equipment
         //--------------------------------------------------------------------------
         public bool command_129()
@@ -1344,7 +1357,7 @@ namespace Spyleaks_Xna
         public bool command_242()
         {
             // Fade times are given in seconds and converted to milliseconds. 2 becomes 2000.
-            Sound.bgm_fade((int)@params[0] * 1000);
+            RGSS_XNA.Sound.bgm_fade((int)@params[0] * 1000);
             return true;
         }
 
@@ -1358,11 +1371,20 @@ namespace Spyleaks_Xna
         }
 
         //--------------------------------------------------------------------------
+        // * Play ME
+        //--------------------------------------------------------------------------
+        public bool command_249()
+        {
+            ((ME)@params[0]).play();
+            return true;
+        }
+
+        //--------------------------------------------------------------------------
         // * Fade BGS
         //--------------------------------------------------------------------------
         public bool command_246()
         {
-            Sound.bgs_fade((int)@params[0] * 1000);
+            RGSS_XNA.Sound.bgs_fade((int)@params[0] * 1000);
             return true;
         }
 
@@ -1380,7 +1402,7 @@ namespace Spyleaks_Xna
         //--------------------------------------------------------------------------
         public bool command_251()
         {
-            Sound.stop_SE();
+            RGSS_XNA.Sound.stop_SE();
             return true;
         }
 

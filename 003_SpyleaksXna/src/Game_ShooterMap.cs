@@ -138,7 +138,7 @@ namespace Spyleaks_Xna
                 events[key] = new Game_Event_Shooter(map_id, map.events[key]);
             }
             if(map.events.Count > 0)
-                next_id = map.events.Keys.Max() + 1;
+                next_id = map.events.Keys.Max<int>() + 1;
 
             for (int x = 0; x < map.width; ++x)
             {

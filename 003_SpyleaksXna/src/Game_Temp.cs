@@ -21,6 +21,10 @@ namespace Spyleaks_Xna
         public Bitmap background_bitmap;
         public String last_scene;
 
+        public Game_Temp()
+        {
+            initialize();
+        }
         public void initialize()
         {
          next_scene    = null;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
+using Input = RGSS_XNA.Input;
 
 namespace Spyleaks_Xna
 {
@@ -44,6 +45,7 @@ namespace Spyleaks_Xna
             DefaultButtons[Input.C] = Microsoft.Xna.Framework.Input.Buttons.B;
             DefaultButtons[Input.X] = Microsoft.Xna.Framework.Input.Buttons.X;
             DefaultButtons[Input.START] = Microsoft.Xna.Framework.Input.Buttons.Start;
+            Buttons = new Dictionary<int, Buttons>(DefaultButtons);
             // The option load runs after the default tables are filled. If it throws for any
             // reason, the keys reset to defaults and the game is set to windowed mode.
             try

@@ -57,7 +57,7 @@ namespace Spyleaks_Xna
             Font.default_sizes[0] = 14;
             Font.default_sizes[1] = 14;
 
-            Sound.init(Content);
+            RGSS_XNA.Sound.init(Content);
             Graphics.resize_screen(Globals.x_res, Globals.y_res);
 
             //key bindings other than dpad
@@ -119,7 +119,7 @@ namespace Spyleaks_Xna
                 }
                 do_update = false;
                 Input.update(true);
-                Sound.update();
+                RGSS_XNA.Sound.update();
             }
             base.Update(gameTime);
         }
@@ -131,7 +131,7 @@ namespace Spyleaks_Xna
             // such as data_system, is in place.
             game_thread = new Fiber(Main.Run, "Game_Fiber");
             game_thread.resume();
-            Sound.data_system = Globals.data_system;
+            RGSS_XNA.Sound.data_system = Globals.data_system;
             ConfigureGame();
             first_frame = false;
         }

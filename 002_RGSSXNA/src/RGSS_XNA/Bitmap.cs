@@ -74,6 +74,8 @@ namespace RGSS_XNA
 				Graphics.DrawText(ref tex, font, text, new Vector2(x, y), final_scale);
 			}
 		}
+		public void draw_text(int x, int y, int width, int height, string text) { draw_text(x, y, width, height, text, 0); }
+		public void draw_text(Rect rect, string text) { draw_text(rect, text, 0); }
 		public void draw_text(Rect rect, string text, int padding) {
 			Vector2 str_size = text_size(text).Size;
 			Vector2 str_offset = Vector2.Zero;

@@ -89,7 +89,7 @@ namespace RGSS_XNA
         /// </summary>
         private static Texture2D TryLoadTexture(string path)
         {
-            if (File.Exists("Content\\" + path + ".xnb"))
+            if (File.Exists(Path.Combine("Content", path + ".xnb")))
                 return Content.Load<Texture2D>(path);
             return TextureMissing;
         }

@@ -34,6 +34,31 @@ namespace RGSS_XNA
 		OPTION = 0x41,
 		SCREEN = 0x42,
 
+		USE = 0x43,
+		ATTACK = 0x44,
+		SHOOT = 0x45,
+		Fullscreen_Toggle = 0x46,
+		Fullscreen_Toggle_2 = 0x47,
+		Kill_Line = 0x48,
+
+		/// <summary>
+		/// Other names of the codes above. EXIT and JUMP give B and C their keys until the
+		/// launcher's apply: its A (Look), B (Cancel), C (Confirm/Use), X (Shoot) and START, so
+		/// with its defaults CONFIRM is Z, ACTION is X, DASH is LeftShift, and MENU, ESCAPE and
+		/// ENTER are the Start key (Escape).
+		/// </summary>
+		EXIT = B,
+		JUMP = C,
+		CONFIRM = C,
+		ACTION = X,
+		DASH = A,
+		MENU = START,
+		ESCAPE = START,
+		ENTER = START,
+		MOVE_THROUGH = CTRL,
+		PAGE_UP = ADD,
+		PAGE_DOWN = SUBTRACT,
+
 		/// <summary>
 		/// EMPTY is negative so it can never equal any of the positive command codes above.
 		/// </summary>

@@ -10,6 +10,7 @@ namespace RGSS_XNA
 {
     public static class Extensions
     {
+        public static class rand { public static int Next(int max) { return RGSS_XNA.rand.Next(max); } }
         public static string merge(this RList<string> list)
         {
             string merged = "";

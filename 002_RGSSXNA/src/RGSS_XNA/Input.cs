@@ -13,6 +13,13 @@ namespace RGSS_XNA
     /// </summary>
     public static class Input
     {
+        /// <summary>
+        /// Action ids of the launcher's key table: each is the code of the command it binds. Its
+        /// "Confirm/Use" (B) binds Command.C and its "Cancel" (C) binds Command.B, as the menus
+        /// and messages confirm with C and cancel with B.
+        /// </summary>
+        public const int DOWN = (int)Command.DOWN, LEFT = (int)Command.LEFT, RIGHT = (int)Command.RIGHT, UP = (int)Command.UP,
+            A = (int)Command.A, B = (int)Command.C, C = (int)Command.B, X = (int)Command.X, START = (int)Command.START;
 
         /// <summary>
         /// Each thumbstick is reduced to one of these states per frame; Inactive is set only when

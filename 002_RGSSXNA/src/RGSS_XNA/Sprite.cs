@@ -6,6 +6,12 @@ using XInput = Microsoft.Xna.Framework.Input;
 
 namespace RGSS_XNA {
 	public class Sprite : IComparable {
+		/// <summary>
+		/// Values of blend_type; Viewport draws every type other than Normal as Add.
+		/// </summary>
+		public static class BlendTypes {
+			public const int Normal = 0, Add = 1;
+		}
 		
 		#region Global Variables
 		public int x;
@@ -127,7 +133,9 @@ namespace RGSS_XNA {
 		public virtual void dispose() { dispose(true); }
 		public void dispose(bool bitmap_disposable) {
 			// A viewport already being disposed is skipped to avoid changing its sprite list while
-			// it tears down.
+			// it tears down. Scene_Intro disposes its sprite on its loading thread, so the lock
+			// waits for a Draw in progress.
+			lock (Graphics.device_lock)
 			if (viewport != null && !viewport.disposing) {
 				viewport.Remove(this);
 				// A non-default viewport is disposed once its last sprite leaves.

@@ -13,7 +13,7 @@ namespace RGSS_XNA
         public static Texture2D Crop(this Texture2D source, GraphicsDevice device, int left, int top, int right, int bottom)
         {
             var result = new Texture2D(device, source.Width - left - right, source.Height - top - bottom);
-            var subSection = new Color[result.Width * result.Height];
+            var subSection = new Microsoft.Xna.Framework.Color[result.Width * result.Height];
             source.GetData(0, new Rectangle(left, top, result.Width, result.Height), subSection, 0, subSection.Length);
             result.SetData(subSection);
             return result;
@@ -21,7 +21,7 @@ namespace RGSS_XNA
         public static Texture2D Crop(this Texture2D source, GraphicsDevice device, Rectangle rect)
         {
             var result = new Texture2D(device, rect.Width, rect.Height);
-            var subSection = new Color[result.Width * result.Height];
+            var subSection = new Microsoft.Xna.Framework.Color[result.Width * result.Height];
             source.GetData(0, rect, subSection, 0, subSection.Length);
             result.SetData(subSection);
             return result;
@@ -40,7 +40,7 @@ namespace RGSS_XNA
             pred_rect.Y = 0;
             for (int i = 0; i < n; i++)
             {
-                var subSection = new Color[rect.Width * rect.Height];
+                var subSection = new Microsoft.Xna.Framework.Color[rect.Width * rect.Height];
                 source.GetData(0, rect, subSection, 0, subSection.Length);
                 rect.Offset(source.Width / n, 0);
                 result.SetData(0, pred_rect , subSection, 0, subSection.Length);

@@ -136,13 +136,14 @@ namespace ContentBuilder
                 ev(17, 11, "EXIT", page(1, 0, "!Door", c(201, 0, 101, 10, 9, 8))));
         }
 
-        // The stage runs as a map first, which starts the shooter on the same map id; its enemies
-        // come from map 106. Switch 21 picks the shooter's page, switch 22 ends it. In the shooter
-        // the event is held above the screen: one that drifts off is deleted from the cached map.
+        // The stage runs as a map first, which recovers the party (a restart keeps its HP) and
+        // starts the shooter on the same map id; its enemies come from map 106. Switch 21 picks
+        // the shooter's page, switch 22 ends it. In the shooter the event is held above the
+        // screen: one that drifts off is deleted from the cached map.
         static Map shooter_stage()
         {
             Map m = map(20, 12, 0, ev(0, 0, "STAGE",
-                page(3, 0, "", c(222), c(121, 21, 21, 0), c(355, "setup_shooter")),
+                page(3, 0, "", c(222), c(314, 0), c(121, 21, 21, 0), c(355, "setup_shooter")),
                 sw(21, page(3, 0, "", c(355, "set_shooter_behaviour(-2,0)"), c(222), c(355, "$game_shootemap.set_target_game_speed(20)"), c(121, 22, 22, 0))),
                 sw(22, page(0, 0, ""))));
             m.parallax_name = "Space";

@@ -119,6 +119,7 @@ namespace Spyleaks_Xna
 			Sound.play_decision();
 			// Fresh map, system, switch, variable and self-switch objects drop all progress before
 			// the level is set up again.
+			Globals.game_temp.in_shooter = false;
 			Globals.game_map = new Game_Map();
 			Globals.game_system = new Game_System();
 			Globals.game_switches = new Game_Switches();

@@ -229,6 +229,7 @@ namespace Spyleaks_Xna
             // straight back to the map, at the restart point if one is set, or at the system start
             // position otherwise.
             Globals.game_temp.next_scene = null;
+            Globals.game_temp.in_shooter = false;
             Globals.game_map = new Game_Map();
             Globals.game_system = new Game_System();
             Globals.game_switches = new Game_Switches();

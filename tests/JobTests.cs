@@ -255,12 +255,10 @@ namespace Tests
 		}
 
 		[Fact]
-		public void New_game_saves_its_level_and_the_player_walks_looks_talks_with_a_choice_and_pushes_a_crate()
+		public void New_game_the_player_walks_looks_talks_with_a_choice_pushes_a_crate_and_the_exit_saves_the_next_level()
 		{
 			Play.new_game();
-			Assert.Equal(61, Globals.game_map.map_id);
-			// The map's first event runs set_level(101).
-			Assert.Equal(101, BitConverter.ToInt32(File.ReadAllBytes("Save.rvdata"), 0));
+			Assert.Equal(new object[] { 61, "INTRO 1" }, new object[] { Globals.game_map.map_id, Globals.data_restart.name });
 			Play.walk(Keys.Down);
 			Play.walk(Keys.Right);
 			Assert.Equal(new[] { 2, 2, 6 }, new[] { Globals.game_player.x, Globals.game_player.y, Globals.game_player.direction });
@@ -291,6 +289,13 @@ namespace Tests
 			Assert.Equal(new[] { 8, 2 }, new[] { crate.x, crate.y });
 			Assert.Equal(new[] { 7, 2 }, new[] { Globals.game_player.x, Globals.game_player.y });
 			Assert.Null(Globals.game_player.crate_event);
+
+			// The exit at (15,10) runs set_level(101) and leads to level 1-1.
+			for (int i = 0; i < 8; i++) Play.walk(Keys.Down);
+			for (int i = 0; i < 8; i++) Play.walk(Keys.Right);
+			Assert.Equal("Level 1-1.", Play.read());
+			Assert.Equal(new object[] { 36, 15, 11, "LVL 1-1" }, new object[] { Globals.game_map.map_id, Globals.game_player.x, Globals.game_player.y, Globals.data_restart.name });
+			Assert.Equal(101, BitConverter.ToInt32(File.ReadAllBytes("Save.rvdata"), 0));
 		}
 
 		[Fact]
@@ -318,8 +323,7 @@ namespace Tests
 			Play.map();
 			Assert.Equal(new[] { 2, 4, 2 }, new[] { Globals.game_player.x, Globals.game_player.y, Globals.game_variables[41] });
 
-			// The trap at (14,7) ends the game, which starts again at the checkpoint that
-			// set_level(101) made: level 1-1 on map 36.
+			// The trap at (14,7) ends the game, which starts the level again at its start.
 			for (int i = 0; i < 2; i++) Play.walk(Keys.Down);
 			for (int i = 0; i < 11; i++) Play.walk(Keys.Right);
 			Play.walk(Keys.Down);
@@ -327,18 +331,16 @@ namespace Tests
 			Play.tap(Keys.Z);
 			Assert.Equal("Caught!", Play.read());
 			Play.map();
-			Assert.Equal(new[] { 36, 15, 11, 0 }, new[] { Globals.game_map.map_id, Globals.game_player.x, Globals.game_player.y, Globals.game_variables[41] });
+			Assert.Equal(new object[] { 61, 1, 1, 0, "INTRO 1" }, new object[] { Globals.game_map.map_id, Globals.game_player.x, Globals.game_player.y, Globals.game_variables[41], Globals.data_restart.name });
 			Assert.True(Globals.game_switches[5]);
-			Assert.Equal("Level 1-1.", Play.read());
 
-			Play.walk(Keys.Left);
+			Play.walk(Keys.Down);
 			Play.tap(Keys.Escape);
 			Play.menu<Scene_Menu>();
 			Play.tap(Keys.Down);
 			Play.tap(Keys.Z);
 			Play.map();
-			Assert.Equal(new[] { 36, 15, 11 }, new[] { Globals.game_map.map_id, Globals.game_player.x, Globals.game_player.y });
-			Assert.Equal("Level 1-1.", Play.read());
+			Assert.Equal(new object[] { 61, 1, 1, "INTRO 1" }, new object[] { Globals.game_map.map_id, Globals.game_player.x, Globals.game_player.y, Globals.data_restart.name });
 		}
 
 		[Fact]

@@ -110,7 +110,7 @@ namespace ContentBuilder
         static Map first_level()
         {
             Map m = map(20, 12, FLOOR,
-                ev(0, 0, "START", page(3, 0, "", c(222), c(355, "set_level(101)"), c(123, "A", 0)), self('A', page(0, 0, ""))),
+                ev(0, 0, "START", page(3, 0, "", c(222), c(123, "A", 0)), self('A', page(0, 0, ""))),
                 ev(3, 2, "NPC", page(0, 1, "$Npc", msg(0, 2, "Ready for the mission?"), c(102, new[] { "Yes", "No" }, 2),
                     c(402, 0), msg(1, 2, "Good. The exit is at the bottom right."), c1(0), c(402, 1), msg(1, 2, "Take your time."), c1(0), c(404))),
                 ev(2, 4, "AMMO", page(1, 0, "!Ammo", c(122, 41, 41, 0, 0, 3), msg(0, 2, "3 rounds. Shoot with the Shoot key."))),
@@ -124,7 +124,7 @@ namespace ContentBuilder
                 ev(10, 7, "RADIO", page(0, 1, "$Sign", c(117, 1))),
                 ev(14, 1, "EVALUATOR", page(0, 1, "$Sign", c(355, "shoot_event_dir(64,2)"))),
                 ev(14, 7, "TRAP", page(0, 1, "$Guard", msg(0, 2, "Caught!"), c(353))),
-                ev(15, 10, "EXIT", page(1, 0, "!Door", c(201, 0, 101, 10, 9, 8))));
+                ev(15, 10, "EXIT", page(1, 0, "!Door", c(355, "set_level(101)"), c(201, 0, 36, 15, 11, 8))));
             m.data[7, 2, 1] = CRATE;
             return m;
         }

@@ -249,9 +249,10 @@ namespace Tests
 
 			Play.tap(Keys.Down);
 			Play.tap(Keys.Down);
-			// A null scene ends the game loop.
-			Play.tap(Keys.Z);
+			// A null scene ends the game loop. No frame runs after it, as the next would exit.
+			Keyboard.press(Keys.Z);
 			Play.until(() => Globals.scene == null, "end of the game");
+			Keyboard.release(Keys.Z);
 		}
 
 		[Fact]

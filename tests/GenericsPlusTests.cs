@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 using GenericsPlus;
 using Xunit;
 
@@ -32,6 +34,20 @@ namespace Tests
 			list.EachWithIndexBreak((v, i) => { stopped = i; return v == 0; });
 			Assert.Equal(2, stopped);
 			Assert.Equal(0, new RList<int>().shift());
+
+			// unshift prepends to an empty list and to one filled to its capacity.
+			var empty = new RList<int>();
+			empty.unshift(5);
+			var full = new RList<int>(2) { 1, 2 };
+			full.unshift(0);
+			Assert.Equal(new[] { 5 }, empty);
+			Assert.Equal(new[] { 0, 1, 2 }, full);
+			var names = new RList<string> { null, "a", null, "b" };
+			Assert.Equal(1, names.FindIndex("a"));
+			names.Compact();
+			Assert.Equal(new[] { "a", "b", null, null }, names);
+			// 2^24 + 1 is no float: the larger key still wins.
+			Assert.Equal(16777217L, new RList<long> { 16777216L, 16777217L }.Max_by(k => k));
 		}
 
 		[Fact]
@@ -65,6 +81,11 @@ namespace Tests
 			Assert.Equal("y", texts2[0][1]);
 			Assert.Empty(none);
 			Assert.Equal(data.Length, br.BaseStream.Position);
+
+			string[] strings = null;
+			new BinaryReader(new MemoryStream(Bytes(bw => bw.Write(new[] { "x", null })))).Read(ref strings);
+			Assert.Equal(new[] { "x", "" }, strings);
+			Assert.ThrowsAny<System.Exception>(() => Bytes(bw => bw.Write(new List<object> { new object() })));
 		}
 
 		[Fact]
@@ -77,6 +98,23 @@ namespace Tests
 			}, "script");
 			for (int frame = 0; frame < 4; frame++) { fiber.resume(); log.Add("loop " + frame); }
 			Assert.Equal(new[] { "script 0", "loop 0", "script 1", "loop 1", "script 2", "loop 2", "loop 3" }, log);
+			Assert.True(Task.Run(() => fiber.resume()).Wait(2000), "resume of a finished fiber");
+
+			// Neither a finished fiber nor one aborted while it waits leaves a signal behind for
+			// the next fiber that its pool thread runs.
+			fiber.abort();
+			var looping = new Fiber(() => { while (true) Fiber.yield(); }, "looping");
+			looping.resume();
+			looping.abort();
+			for (int i = 0; i < 3; i++)
+			{
+				bool ran = false;
+				var next = new Fiber(() => { ran = true; Fiber.yield(); }, "next");
+				Thread.Sleep(20);
+				Assert.False(ran, "action ran before its first resume");
+				next.resume();
+				Assert.True(ran, "resume returned before the action ran");
+			}
 		}
 
 		static byte[] Bytes(System.Action<BinaryWriter> write)

@@ -18,19 +18,27 @@ namespace GenericsPlus
 		private static AutoResetEvent start_event = new AutoResetEvent(false);
 		AutoResetEvent master_event;
 		AutoResetEvent slave_event;
+		/// <summary>
+		/// Set once the action has returned, when the pool thread may already run other work.
+		/// </summary>
+		private volatile bool finished;
 		
 		public Fiber(Action action, String name)
 		{
-			ThreadPool.QueueUserWorkItem(start_task, action);
-			// Blocks until the worker has registered its events, so resume never sees them unset.
-			start_event.WaitOne();
+			// One construction at a time, so each worker's Set releases its own constructor.
+			lock (start_event)
+			{
+				ThreadPool.QueueUserWorkItem(start_task, action);
+				// Blocks until the worker has registered its events, so resume never sees them unset.
+				start_event.WaitOne();
+			}
 		}
 
 		public void start_task(object action)
 		{
 			t = Thread.CurrentThread;
 			// Pool threads are reused, so an existing event pair for this thread is taken over
-			// instead of replaced.
+			// instead of replaced, cleared of any signal left by a fiber aborted on it.
 			if (!master_event_dic.ContainsKey(t))
 			{
 				master_event = new AutoResetEvent(false);
@@ -42,6 +50,8 @@ namespace GenericsPlus
 			{
 				master_event = master_event_dic[t];
 				slave_event = slave_event_dic[t];
+				master_event.Reset();
+				slave_event.Reset();
 			}
 			start_event.Set();
 	
@@ -49,6 +59,7 @@ namespace GenericsPlus
 			slave_event_dic[Thread.CurrentThread].WaitOne(); // wait for next resume
 
 			(action as Action)();
+			finished = true;
 
 			// Wakes the resumer one last time after the action returns.
 			terminate();
@@ -74,10 +85,11 @@ namespace GenericsPlus
     }
 
     /// <summary>
-    /// Returns only once the fiber has yielded or finished.
+    /// Returns only once the fiber has yielded or finished; a finished fiber returns at once.
     /// </summary>
     public void resume()
     {
+      if (finished) return;
       if (HasFlag(t.ThreadState, ThreadState.Unstarted))
       {
         t.Start();
@@ -103,11 +115,13 @@ namespace GenericsPlus
 
     public void abort()
     {
+      // The pool thread of a finished fiber runs other work, which is left alone.
+      if (finished) return;
       if(HasFlag(t.ThreadState,ThreadState.Unstarted)) t.Start();
       else slave_event.Set(); // Resume the slave thread
       // Gives the resumed thread a moment to run before the abort check.
       Thread.Sleep(1);
-      if(t.IsAlive) t.Abort(); //Abort the thread
+      if(!finished) t.Abort(); //Abort the thread
     }
   }
 }

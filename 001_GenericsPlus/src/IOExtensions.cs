@@ -48,7 +48,7 @@ namespace GenericsPlus
 			{
 				bw.Write(true);
 				// Value types, arrays and strings take the value-array path; only types it lists
-				// are supported, others throw there.
+				// are supported, others throw there. Other reference types throw here.
 				if(typeof(T).IsValueType || typeof(T).IsArray || typeof(T)==typeof(string))
 				{
 					bw.WriteValueArray<T>(list.ToArray());
@@ -57,6 +57,7 @@ namespace GenericsPlus
 				{
 					bw.WriteIBinarizableArray<T>(list.ToArray());
 				}
+				else throw new Exception("Write is not supported for " + typeof(T).ToString() + " types");
 			} 
 			else
 			{
@@ -77,6 +78,7 @@ namespace GenericsPlus
 				{
 					bw.WriteIBinarizableArray<T>(array);
 				}
+				else throw new Exception("Write is not supported for " + typeof(T).ToString() + " types");
 			} 
 			else
 			{
@@ -159,7 +161,8 @@ namespace GenericsPlus
 			{
 				string[] temp_array = boxed_array as string[];
 				bw.Write(temp_array.Length);
-				for(int i = 0; i < temp_array.Length; i++) bw.Write(temp_array[i]);
+				// A null string has no length prefix of its own, so it is written as empty.
+				for(int i = 0; i < temp_array.Length; i++) bw.Write(temp_array[i] ?? "");
 			}
 			else if(typeof(T) == typeof(bool))
 			{

@@ -50,7 +50,7 @@ namespace GenericsPlus
 		public T Max_by(Func<T,long> action)
 		{
 			int index = -1;
-			float Val = float.MinValue;
+			long Val = long.MinValue;
 			for(int i = 0; i < this.Count; i++)
 			{
 				long retVal = action(this[i]);
@@ -118,7 +118,7 @@ namespace GenericsPlus
 		public int FindIndex(T item)
 		{
 			for(int i = 0; i < this.Count;i++)
-			if(this[i].Equals(item)) return(i);
+			if(Equals(this[i], item)) return(i);
 			return(-1);
 		}
 
@@ -140,9 +140,6 @@ namespace GenericsPlus
 		}
 		public void unshift(T data)
 		{
-			// When the list is full, the last item is dropped so Insert does not grow the
-			// capacity.
-			if(this.Capacity == this.Count) this.RemoveAt(this.Count-1);
 			this.Insert(0, data);
 		}
 		public RList<T> push(T data)
@@ -218,7 +215,9 @@ namespace GenericsPlus
 					for(int j = i + 1; j < this.Count;j++)
 						if(this[j] != null)
 						{
-							this[i] = this[j+1];
+							// The item moves down into the gap, which leaves the nulls at the end.
+							this[i] = this[j];
+							this[j] = default(T);
 							break;
 						}
 				}

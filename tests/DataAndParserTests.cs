@@ -22,7 +22,8 @@ namespace Tests
 			map.data = new Table { sizex = 3, sizey = 2, sizez = 4, data = new int[24] };
 			map.data[2, 1, 3] = 1536;
 			var ev = new Event { id = 1, x = 2, y = 1, name = "GUARD" };
-			ev.pages[0].list = new[] { new EventCommand { code = 117, ints = new RList<int> { 0 }, types = new[] { 0 } }, new EventCommand() };
+			// The common event is called twice, inside a branch.
+			ev.pages[0].list = new[] { call(), call(), new EventCommand() };
 			map.events[1] = ev;
 			var script = new EventCommand { code = 355, indent = 0, strings = new RList<string> { "shoot_event(5)" }, types = new[] { 2 } };
 			var common = new[] { new CommonEvent { name = "Shoot", trigger = 2, switch_id = 4, list = new[] { script, new EventCommand() } } };
@@ -41,7 +42,9 @@ namespace Tests
 			Assert.Equal(new object[] { "Shoot", 2, 4 }, new object[] { loaded_common[0].name, loaded_common[0].trigger, loaded_common[0].switch_id });
 			loaded.OptimizeCommonEvents(loaded_common);
 			EventCommand[] list = loaded.events[1].pages[0].list;
-			Assert.Equal(new[] { 355, 0 }, Array.ConvertAll(list, c => c.code));
+			Assert.Equal(new[] { 355, 355, 0 }, Array.ConvertAll(list, c => c.code));
+			Assert.Equal(new[] { 1, 1, 0 }, Array.ConvertAll(list, c => c.indent));
+			Assert.Equal(0, loaded_common[0].list[0].indent);
 			Assert.Equal("shoot_event(5)", list[0].parameters[0]);
 			Assert.Equal("GUARD", loaded.events[1].name);
 			loaded.events[2] = new Event { temp = true };
@@ -73,7 +76,12 @@ namespace Tests
 			Assert.Equal("No such function 'shoot_event' defined", error("shoot_event(1, 2)"));
 		}
 
-		static void WriteXnb(string path, string reader, Action<BinaryWriter> payload)
+		static EventCommand call()
+		{
+			return new EventCommand { code = 117, indent = 1, ints = new RList<int> { 0 }, types = new[] { 0 } };
+		}
+
+		internal static void WriteXnb(string path, string reader, Action<BinaryWriter> payload)
 		{
 			using (var bw = new BinaryWriter(File.Create(path)))
 			{

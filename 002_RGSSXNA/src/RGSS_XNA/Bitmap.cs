@@ -37,6 +37,7 @@ namespace RGSS_XNA
 			this.width = width;
 			this.height = height;
 			if (width * height > 0) {
+				if (tex is RenderTarget2D) tex.Dispose();
 				tex = new RenderTarget2D(Graphics.Device, width, height, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
 				clear();
 			}
@@ -102,7 +103,7 @@ namespace RGSS_XNA
 				case 2: draw_text((Rect)args[0], to_string(args[1]), 0); break;
 				case 3: draw_text((Rect)args[0], to_string(args[1]), (int)args[2]); break;
 				case 6: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], args[4].ToString(), (int)args[5]); break;
-				case 5: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], (string)args[4], (int)0); break;
+				case 5: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], to_string(args[4]), (int)0); break;
 			}
 		}
 		private string to_string(object p) { if (p is string) { return (string)p; } return p.ToString(); }

@@ -314,14 +314,14 @@ namespace RGSS_XNA
             }
 
             newimage.SetData(img);
-            // OpenOrCreate does not truncate, so a longer old file keeps trailing bytes.
-            FileStream stream = new FileStream(filename + ".png", FileMode.OpenOrCreate);
+            FileStream stream = new FileStream(filename + ".png", FileMode.Create);
             newimage.SaveAsPng(stream, newimage.Width, newimage.Height);
             stream.Close();
+            newimage.Dispose();
         }
         public static void SavePngShort(this Texture2D source, String filename)
         {
-            FileStream stream = new FileStream(filename + ".png", FileMode.OpenOrCreate);
+            FileStream stream = new FileStream(filename + ".png", FileMode.Create);
             source.SaveAsPng(stream, source.Width, source.Height);
             stream.Close();
         }

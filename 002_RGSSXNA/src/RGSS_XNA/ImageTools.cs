@@ -83,7 +83,8 @@ namespace RGSS_XNA {
 
 		private static float[] HSVtoRGB(float[] HSV) {
 			// http://www.rapidtables.com/convert/color/hsv-to-rgb.htm
-			int Hi = (int)Math.Floor(HSV[0] / 60) % 6;
+			// The sector is wrapped into 0..5, so a hue shifted below zero takes its sector too.
+			int Hi = ((int)Math.Floor(HSV[0] / 60) % 6 + 6) % 6;
 			float f = (float)(HSV[0] / 60 - Math.Floor(HSV[0] / 60));
 			float p = (float)(HSV[2] * (1 - (HSV[1])));
 			float q = (float)(HSV[2] * (1 - (f * HSV[1])));

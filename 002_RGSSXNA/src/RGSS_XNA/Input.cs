@@ -388,10 +388,12 @@ namespace RGSS_XNA
 
                 TestSticks();
                 already_triggered = false;
-                // The keys buffer holds 10 entries, so more than 10 tracked commands overflow
-                // CopyTo. Slots are reset to EMPTY after use, and EMPTY entries are skipped.
+                // The keys buffer starts with 10 entries and grows when more commands are tracked.
+                // Slots are reset to EMPTY after use, and EMPTY entries are skipped.
+                if (keys.Length < command_repeats.Count) Array.Resize(ref keys, command_repeats.Count);
+                int tracked = command_repeats.Count;
                 command_repeats.Keys.CopyTo(keys, 0);
-                for (int i = 0; i < command_repeats.Keys.Count; i++)
+                for (int i = 0; i < tracked; i++)
                 {
                     if(keys[i] != Command.EMPTY && !command_repeats_press.ContainsKey(keys[i]))
                     {

@@ -229,18 +229,18 @@ namespace RGSS_XNA
                 
             
 
-            // This check runs once, because the flag is cleared on the next update. BGM is raised
-            // back to the global music level only if the ME has already stopped by then.
+            // This check runs on each update until the ME has stopped or faded out. The BGM is
+            // then raised back to the global music level and the flag is cleared.
             if (meStoppingBGM == true)
             {
-                if (ME != null)
+                if (ME == null || ME.State == SoundState.Stopped)
                 {
-                    if (ME.State == SoundState.Stopped && BGM != null)
+                    if (BGM != null)
                     {
                         BGM.Volume = musicVolume;
                     }
+                    meStoppingBGM = false;
                 }
-                meStoppingBGM = false;
             }
         }
 

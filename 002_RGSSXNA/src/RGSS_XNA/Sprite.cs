@@ -58,8 +58,7 @@ namespace RGSS_XNA {
 					src_rect.empty();
 				}
 				else {
-					src_rect.width = _bitmap.width;
-					src_rect.height = _bitmap.height;
+					src_rect.set(0, 0, _bitmap.width, _bitmap.height);
 				}
 			}
 		}
@@ -171,8 +170,9 @@ namespace RGSS_XNA {
 		public void flash(Color color, int duration) {
 			// A null colour makes the flash hide the sprite for the duration instead of tinting
 			// it.
+			// The current colour is a copy, so the fade leaves the start colour as it was given.
 			if (color == null) { flash_hide = true; }
-			else { this.color = color; flash_color_start = color; }
+			else { flash_hide = false; this.color = color.Clone; flash_color_start = color; }
 			flash_duration = duration;
 			flash_timer = duration;
 		}

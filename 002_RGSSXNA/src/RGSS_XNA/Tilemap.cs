@@ -103,16 +103,16 @@ namespace RGSS_XNA
         {
             new short[] { 19, 18, 15, 14 }, new short[] { 3, 18, 15, 14 }, new short[] { 19, 4, 15, 14 }, new short[] { 3, 4, 15, 14 },
             new short[] { 19, 18, 15, 8 }, new short[] { 3, 18, 15, 8 }, new short[] { 19, 4, 15, 8 }, new short[] { 3, 4, 15, 8 },
-            new short[] { 19, 18, 7, 14 }, new short[] { 3, 18, 7, 14 }, new short[] { 14, 4, 7, 14 }, new short[] { 1, 2, 13, 14 },
+            new short[] { 19, 18, 7, 14 }, new short[] { 3, 18, 7, 14 }, new short[] { 19, 4, 7, 14 }, new short[] { 1, 2, 13, 14 },
             new short[] { 19, 18, 7, 8 }, new short[] { 3, 18, 7, 8 }, new short[] { 19, 4, 7, 8 }, new short[] { 3, 4, 7, 8 },
-            new short[] { 17, 18, 13, 14 }, new short[] { 17, 4, 13, 14 }, new short[] { 17, 15, 13, 8 }, new short[] { 17, 4, 13, 8 },
+            new short[] { 17, 18, 13, 14 }, new short[] { 17, 4, 13, 14 }, new short[] { 17, 18, 13, 8 }, new short[] { 17, 4, 13, 8 },
             new short[] { 11, 10, 15, 14 }, new short[] { 11, 10, 15, 8 }, new short[] { 11, 10, 7, 14 }, new short[] { 11, 10, 7, 8 },
             new short[] { 19, 20, 15, 16 }, new short[] { 19, 12, 7, 16 }, new short[] { 3, 12, 15, 16 }, new short[] { 3, 20, 7, 16 },
             new short[] { 19, 18, 15, 14, 23, 22 }, new short[] { 3, 18, 15, 14, 23, 22 }, new short[] { 19, 4, 15, 14, 23, 22 }, new short[] { 3, 4, 15, 14, 23, 22 },
             new short[] { 17, 20, 13, 16 }, new short[] { 11, 10, 15, 14, 23, 22 }, new short[] { 9, 10, 13, 14 }, new short[] { 9, 10, 13, 8 },
             new short[] { 11, 12, 15, 16 }, new short[] { 11, 12, 7, 16 }, new short[] { 19, 20, 15, 16, 23, 24 }, new short[] { 3, 20, 15, 16, 23, 24 },
             new short[] { 17, 18, 13, 14, 21, 22 }, new short[] { 17, 4, 13, 14, 21, 22 }, new short[] { 9, 12, 13, 16 }, new short[] { 9, 10, 13, 14, 21, 22 },
-            new short[] { 17, 20, 13, 16, 21, 24 }, new short[] { 11, 12, 15, 16, 23, 24 }, new short[] { 9, 12, 13, 16, 21, 24 }
+            new short[] { 17, 20, 13, 16, 21, 24 }, new short[] { 11, 12, 15, 16, 23, 24 }, new short[] { 9, 12, 13, 16, 21, 24 }, new short[] { 1, 2, 5, 6 }
         };
         /// <summary>
         /// This table is used when the source block is square (2×2 tiles, 4×4 quarters), so values
@@ -141,16 +141,16 @@ namespace RGSS_XNA
         {
             new short[] { 19, 18, 15, 14 }, new short[] { 3, 18, 15, 14 }, new short[] { 19, 4, 15, 14 }, new short[] { 3, 4, 15, 14 },
             new short[] { 19, 18, 15, 8 }, new short[] { 3, 18, 15, 8 }, new short[] { 19, 4, 15, 8 }, new short[] { 3, 4, 15, 8 },
-            new short[] { 19, 18, 7, 14 }, new short[] { 3, 18, 7, 14 }, new short[] { 14, 4, 7, 14 }, new short[] { 3, 4, 7, 14 },
+            new short[] { 19, 18, 7, 14 }, new short[] { 3, 18, 7, 14 }, new short[] { 19, 4, 7, 14 }, new short[] { 3, 4, 7, 14 },
             new short[] { 19, 18, 7, 8 }, new short[] { 3, 18, 7, 8 }, new short[] { 19, 4, 7, 8 }, new short[] { 3, 4, 7, 8 },
-            new short[] { 17, 18, 13, 14 }, new short[] { 17, 4, 13, 14 }, new short[] { 17, 15, 13, 8 }, new short[] { 17, 4, 13, 8 },
+            new short[] { 17, 18, 13, 14 }, new short[] { 17, 4, 13, 14 }, new short[] { 17, 18, 13, 8 }, new short[] { 17, 4, 13, 8 },
             new short[] { 11, 10, 15, 14 }, new short[] { 11, 10, 15, 8 }, new short[] { 11, 10, 7, 14 }, new short[] { 11, 10, 7, 8 },
             new short[] { 19, 20, 15, 16 }, new short[] { 19, 20, 7, 16 }, new short[] { 3, 20, 15, 16 }, new short[] { 3, 20, 7, 16 },
             new short[] { 19, 18, 23, 22 }, new short[] { 3, 18, 23, 22 }, new short[] { 19, 4, 23, 22 }, new short[] { 3, 4, 23, 22 },
             new short[] { 17, 20, 13, 16 }, new short[] { 11, 10, 23, 22 }, new short[] { 9, 10, 13, 14 }, new short[] { 9, 10, 13, 8 },
             new short[] { 11, 12, 15, 16 }, new short[] { 11, 12, 7, 16 }, new short[] { 19, 20, 23, 24 }, new short[] { 3, 20, 23, 24 },
             new short[] { 17, 18, 21, 22 }, new short[] { 17, 4, 21, 22 }, new short[] { 9, 12, 13, 16 }, new short[] { 9, 10, 21, 22 },
-            new short[] { 17, 20, 21, 24 }, new short[] { 11, 12, 23, 24 }, new short[] { 1, 2, 5, 6 }
+            new short[] { 17, 20, 21, 24 }, new short[] { 11, 12, 23, 24 }, new short[] { 9, 12, 21, 24 }, new short[] { 1, 2, 5, 6 }
         };
         private static Viewport fake_viewport = null;
         #endregion
@@ -289,9 +289,8 @@ namespace RGSS_XNA
                 InitializeGrid(this.ox, this.oy);
             else
             {
-                // This is the block index under the camera. Only a step of exactly one block (with
-                // wrap) shifts the window. Any larger jump leaves the blocks in place while
-                // lastI/lastJ still take the new value.
+                // This is the block index under the camera. A step of exactly one block (with
+                // wrap) shifts the window; any larger jump places the whole window again.
                 int newI = ox / tileSize / sizeInTiles;
                 int newJ = oy / tileSize / sizeInTiles;
                 // The modulo makes stepping from the last block back to block 0 count as a step of
@@ -300,11 +299,23 @@ namespace RGSS_XNA
                     ShiftGridLeft(newI, newJ);
                 else if (newI == (lastI - 1 + sizeinMaxiTilesX) % sizeinMaxiTilesX)
                     ShiftGridRight(newI, newJ);
+                else if (newI != lastI)
+                {
+                    foreach (Tile t in MaxiTiles)
+                        t.dispose(bitmaps);
+                    InitializeGrid(this.ox, this.oy);
+                }
                 lastI = newI;
                 if (newJ == (lastJ + 1 + sizeinMaxiTilesY) % sizeinMaxiTilesY)
                     ShiftGridUp(newI, newJ);
                 else if (newJ == (lastJ - 1 + sizeinMaxiTilesY) % sizeinMaxiTilesY)
                     ShiftGridDown(newI, newJ);
+                else if (newJ != lastJ)
+                {
+                    foreach (Tile t in MaxiTiles)
+                        t.dispose(bitmaps);
+                    InitializeGrid(this.ox, this.oy);
+                }
                 lastJ = newJ;
             }
 
@@ -856,6 +867,7 @@ namespace RGSS_XNA
                             cropped = Texture_ext.Crop(target, Graphics.Device, realDims);
                         else
                             cropped = Texture_ext.MultiCrop(target, Graphics.Device, realDims, 3);
+                        target.Dispose();
                         // The crop origin is moved into src, so the Tile's position still maps
                         // onto the map in pixels.
                         src.Offset(realDims.X, realDims.Y);
@@ -869,6 +881,9 @@ namespace RGSS_XNA
                     return new Tile(target, src.X, src.Y, layerBounds[2], resultBounds, animated ? new Point(size, 0) : Point.Zero, 0, true, viewport);
                 }
             }
+            // Nothing was drawn, so the target is released.
+            Graphics.Device.SetRenderTarget(null);
+            target.Dispose();
             return new Tile();
         }
 

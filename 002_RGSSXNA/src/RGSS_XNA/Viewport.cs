@@ -111,7 +111,8 @@ namespace RGSS_XNA
         {
             if (color == null)
                 color = new Color();
-            this.color = color;
+            // The current colour is a copy, so the fade leaves the start colour as it was given.
+            this.color = color.Clone;
 
             flash_color_start = color;
             flash_duration = duration;
@@ -239,7 +240,7 @@ namespace RGSS_XNA
 
                     if (sprite.bush_depth == 0)
                     {
-                        Graphics.SpriteBatch.Draw(sprite.bitmap, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos + top_left_v2, sprite.src_rect, c, sprite.rotation,
+                        Graphics.SpriteBatch.Draw(sprite.bitmap, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2, sprite.src_rect, c, sprite.rotation,
                            sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth);
                     }
                     else
@@ -363,7 +364,7 @@ namespace RGSS_XNA
                                 // Q (left)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + 4, window.pos.Y + window.height / 2 - 8) * scale +
-                                        top_left_v2, content_arrows[1], c2, 0f, Vector2.Zero, 1f, SpriteEffects.None, 0f);
+                                        top_left_v2, content_arrows[1], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                             if (window.contents_source.Top > 0)
                                 // P (up)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,

@@ -153,13 +153,13 @@ namespace RPG
 
           int indent = EventList[index].indent;
 
-          // The indent offset is applied to cl2, a shallow clone whose elements are the same
-          // command objects, yet the original list is what gets inserted below.
-          EventCommand[] cl2 = (EventCommand[])commonevents[(int)command.parameters[0]].list.Clone();
+          // The indent offset is applied to cl2, which holds clones of the commands, and cl2 is
+          // inserted, so the common event's own commands keep their indent.
+          EventCommand[] cl2 = Array.ConvertAll(commonevents[(int)command.parameters[0]].list, ce => (EventCommand)ce.Clone());
           foreach (EventCommand ce2 in cl2)
             ce2.indent += indent;
           EventList.RemoveAt(index);
-          EventList.InsertRange(index, commonevents[(int)command.parameters[0]].list);
+          EventList.InsertRange(index, cl2);
         }
 
         // Code 0 entries left by each inlined list are removed here so that only one terminator

@@ -38,6 +38,15 @@ namespace RPG
       this.binary_read(br);
     }
 
+    /// <summary>
+    /// MemberwiseClone is shallow: the clone has its own code and indent and shares the parameter
+    /// lists of the original.
+    /// </summary>
+    public object Clone()
+    {
+      return this.MemberwiseClone();
+    }
+
 
     /// <summary>
     /// Field order here must match binary_write exactly, since the stream carries no field tags.

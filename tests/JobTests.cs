@@ -173,6 +173,10 @@ namespace Tests
 			Assert.IsType<Scene_Logos>(Globals.scene);
 			// Three logos held 60 frames each, with the slides between them.
 			Assert.InRange(Play.until(() => Globals.scene is Scene_Intro, "intro"), 180, 599);
+			// The loading thread leaves the scene change to the game's own frames.
+			Play.until(() => Play.field<Sprite>(Globals.scene, "sprite") != null, "loading text");
+			System.Threading.Thread.Sleep(1000);
+			Assert.IsType<Scene_Intro>(Globals.scene);
 			Play.map();
 			Assert.Equal(84, Globals.game_map.map_id);
 			Assert.Equal("Somewhere, a file has leaked.", Play.read());
@@ -276,6 +280,18 @@ namespace Tests
 			Play.tap(Keys.Z);
 			Assert.Equal("Take your time.", Play.read());
 
+			// A line shown at once draws its icon in one frame; the gold code only takes its
+			// padding away, so "A" follows the 24-pixel icon.
+			Globals.game_message.texts.Add("\\>\\I[1]\\GA");
+			Play.until(() => box.openness == 255, "open message");
+			Play.frames(1);
+			Assert.True(string.IsNullOrEmpty(Play.field<string>(box, "text")));
+			Bitmap contents = box.contents;
+			Assert.True(Enumerable.Range(0, 24 * 24).All(i => contents.get_pixel(i % 24, i / 24).alpha > 0), "icon");
+			int right = Enumerable.Range(0, contents.width).Last(x => Enumerable.Range(0, 24).Any(y => contents.get_pixel(x, y).alpha > 0));
+			Assert.InRange(right, 24, 24 + contents.text_size("A").width + 1);
+			Play.read();
+
 			// The crate stands at (7,2): confirm grabs it, and holding confirm pushes it.
 			Game_Event crate = Play.find("CRATE");
 			Play.walk(Keys.Down);
@@ -291,7 +307,9 @@ namespace Tests
 			Assert.Equal(new[] { 7, 2 }, new[] { Globals.game_player.x, Globals.game_player.y });
 			Assert.Null(Globals.game_player.crate_event);
 
-			// The exit at (15,10) runs set_level(101) and leads to level 1-1.
+			// The exit at (15,10) runs set_level(101) and leads to level 1-1, with the menu
+			// disabled too.
+			Globals.game_system.menu_disabled = true;
 			for (int i = 0; i < 8; i++) Play.walk(Keys.Down);
 			for (int i = 0; i < 8; i++) Play.walk(Keys.Right);
 			Assert.Equal("Level 1-1.", Play.read());
@@ -386,6 +404,11 @@ namespace Tests
 			Play.until(() => sign.animation != null && sign.animation.id == 1, "animation");
 			Play.until(() => Play.field<int>(player, "balloon_duration") > 0, "balloon");
 			Play.until(() => sign.animation == null && Play.field<int>(player, "balloon_duration") == 0, "end of animation and balloon");
+			// A sprite with no viewport centres a screen animation on the screen.
+			var lone = new Sprite_Base(null);
+			lone.start_animation(new RPG.Animation { position = 3, animation1_name = "Hit", timings = new RPG.Timing[0] });
+			Assert.Equal(new[] { Globals.x_res / 2, Globals.y_res / 2 }, new[] { Play.field<int>(lone, "animation_ox"), Play.field<int>(lone, "animation_oy") });
+			lone.dispose();
 
 			// shoot_event_dir(64,2) is no word of the interpreter: the evaluator calls it, and the
 			// bullet flies down from the sign.
@@ -410,6 +433,9 @@ namespace Tests
 			Play.tap(Keys.Z);
 			Play.scene<Scene_ShooteMap>(1000);
 			Play.until(() => Globals.game_shootemap.events.Count > 1, "enemies");
+			// The first row, the ring alone, comes by itself; the next rows follow at intervals.
+			Play.frames(10);
+			Assert.Equal(new[] { "RING" }, Globals.game_shootemap.events.Values.Where(e => e.name != "STAGE").Select(e => e.name));
 		}
 
 		/// <summary>
@@ -433,8 +459,19 @@ namespace Tests
 		{
 			shooter();
 			Game_Actor hero = Globals.game_party.hero;
+			// In the bullet field, an enemy shot 150 pixels above is out of reach of the short
+			// laser, then in reach of the full one.
+			Keyboard.press(Keys.Left);
+			Play.until(() => Globals.game_player.real_x / 8 < 440, "player in the field");
+			Keyboard.release(Keys.Left);
 			Keyboard.press(Keys.LeftShift);
+			Play.until(() => Globals.game_player.laser_length > 0, "laser");
+			Globals.game_shootemap.add_enemy_bullet(Globals.game_player.real_x, Globals.game_player.real_y - 150 * 8, 0, 0);
+			Game_Bullet shot = Globals.game_shootemap.bullets.Last();
+			Play.frames(1);
+			Assert.Contains(shot, Globals.game_shootemap.bullets);
 			Play.until(() => Globals.game_player.laser_length == 360, "full laser");
+			Assert.DoesNotContain(shot, Globals.game_shootemap.bullets);
 			Keyboard.release(Keys.LeftShift);
 			Assert.True(hero.mp < 1000 && hero.immune);
 			Play.until(() => Globals.game_player.laser_length == 0, "laser off");
@@ -446,6 +483,25 @@ namespace Tests
 			Play.tap(Keys.X);
 			Assert.Equal(2, Globals.game_shootemap.bullets.FindAll(b => !b.is_enemy_bullet).Count);
 			Play.until(() => ring.damage == 10, "enemy damage");
+
+			// The stage's interpreter repeats a loop until it breaks at 3, then takes a branch on
+			// a self switch.
+			Func<int, int, object[], RPG.EventCommand> c = (code, indent, parameters) => new RPG.EventCommand { code = code, indent = indent, parameters = parameters };
+			var script = new Game_Interpreter_Shooter(0, false);
+			script.setup(new[]
+			{
+				c(112, 0, new object[0]),
+				c(122, 1, new object[] { 50, 50, 1, 0, 1 }),
+				c(111, 1, new object[] { 1, 50, 0, 3, 1 }),
+				c(113, 2, new object[0]), c(0, 2, new object[0]), c(412, 1, new object[0]), c(0, 1, new object[0]),
+				c(413, 0, new object[0]),
+				c(111, 0, new object[] { 2, "A", 0 }),
+				c(122, 1, new object[] { 51, 51, 0, 0, 1 }), c(0, 1, new object[0]), c(412, 0, new object[0]),
+				c(0, 0, new object[0])
+			}, 999);
+			Globals.game_self_switches[new SelfSwitchKey(Globals.game_shootemap.map_id, 999, 'A')] = true;
+			script.update();
+			Assert.Equal(new[] { 3, 1 }, new[] { Globals.game_variables[50], Globals.game_variables[51] });
 
 			// The pause menu's Restart, and later game over, start the level again as a map,
 			// which starts the stage again with full HP.

@@ -70,7 +70,7 @@ namespace Tests
 			Assert.Equal(start + 5, Graphics.frame_count);
 			sprite.dispose();
 
-			// Scene_Intro fades out at once on its loading thread, which is no fiber.
+			// A fadeout of no frames, as Scene_Intro's, darkens at once.
 			Graphics.fadeout(0);
 			Assert.Equal(0, Graphics.brightness);
 		}

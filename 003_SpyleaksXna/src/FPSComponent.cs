@@ -22,6 +22,7 @@ namespace Spyleaks_Xna
             this.average_count = average_count;
             steps = new double[average_count];
             index = 0;
+            min = int.MaxValue;
         }
 
         public override void Update(GameTime gameTime)
@@ -35,7 +36,6 @@ namespace Spyleaks_Xna
             index = ((index + 1) % average_count);
             value = (int)(1e7 / (steps.Sum() / average_count));
             max = Math.Max(max, value);
-            // min starts at 0 and the rate is never negative, so min stays 0.
             min = Math.Min(min, value);
         }
     }

@@ -45,8 +45,8 @@ namespace Spyleaks_Xna
             this.refresh();
         }
         /// <summary>
-        /// Applies only to trigger 2 with its switch on. An existing interpreter is dropped here,
-        /// and none is created when the switch is off.
+        /// A trigger 2 event with its switch on gets an interpreter, and keeps the one it runs
+        /// on. Otherwise the interpreter is dropped, which stops the event.
         /// </summary>
         public void refresh()
         {
@@ -55,10 +55,10 @@ namespace Spyleaks_Xna
                 if (this.interpreter == null)
                 {
                     this.interpreter = new Game_Interpreter();
-                    return;
                 }
-                this.interpreter = null;
             }
+            else
+                this.interpreter = null;
         }
         public void update()
         {

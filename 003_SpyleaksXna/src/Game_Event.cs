@@ -88,14 +88,13 @@ namespace Spyleaks_Xna
         }
 
         /// <summary>
-        /// Mirrors start for the second page, but the lock test still reads the first page's
-        /// trigger.
+        /// Mirrors start for the second page, whose own trigger decides the lock.
         /// </summary>
         public void second_start()
         {
             if (second_list == null || second_list.Length <= 1) { return; }
             second_starting = true;
-            if (this.trigger < 3)
+            if (this.second_trigger < 3)
             {
                 lock_();
             }
@@ -428,15 +427,19 @@ namespace Spyleaks_Xna
             {
                 case 2:
                     move_down(false);
+                    route_not_found = 0;
                     break;
                 case 4:
                     move_left(false);
+                    route_not_found = 0;
                     break;
                 case 6:
                     move_right(false);
+                    route_not_found = 0;
                     break;
                 case 8:
                     move_up(false);
+                    route_not_found = 0;
                     break;
                 // When no route is found the event waits 60 frames; on the second miss in a row it
                 // turns self-switch A off and shows balloon 3.

@@ -372,6 +372,8 @@ namespace Spyleaks_Xna
                 case 311: return command_311();
                 case 312: return command_312();
                 case 314: return command_314();
+                case 317: return command_317();
+                case 320: return command_320();
                 case 322: return command_322();
                 case 353: return command_353();
                 case 354: return command_354();
@@ -596,7 +598,7 @@ namespace Spyleaks_Xna
                     {
                         key.mapId = map_id;
                         key.eventId = original_event_id;
-                        key.character = (char)@params[1];
+                        key.character = ((string)@params[1])[0];
                         result = Globals.game_self_switches[key] == ((int)@params[2] == 0);
                     }
                     break;
@@ -701,10 +703,11 @@ namespace Spyleaks_Xna
             // Scans back to the nearest earlier command at this indent, so the loop body runs
             // again. Without a command at this indent earlier in the list, index would go below
             // zero.
-            while (list[index].indent != indent)
+            do
             {
                 index -= 1;
             }
+            while (list[index].indent != indent);
             return true;
         }
 

@@ -408,9 +408,9 @@ namespace Spyleaks_Xna
                     return;
                 }
                 int num = this.display_x;
-                // Clamps to a 20 tile view (640 pixels). Parallax moves only by the amount
-                // actually scrolled, so it stops at the edges.
-                this.display_x = System.Math.Min(this.display_x + distance, (this.width - 20) * 256);
+                // Clamps to a 20 tile view (640 pixels), and to the left edge on a narrower map.
+                // Parallax moves only by the amount actually scrolled, so it stops at the edges.
+                this.display_x = System.Math.Max(System.Math.Min(this.display_x + distance, (this.width - 20) * 256), 0);
                 this.parallax_x += this.display_x - num;
             }
         }

@@ -138,11 +138,13 @@ namespace Spyleaks_Xna
       else
         weather_max_target = (double)(power + 1) * 4;
       weather_duration = duration;
+      // With no duration the change is immediate; otherwise update_weather eases the max toward
+      // its target.
       if (weather_duration == 0)
+      {
         weather_type = weather_type_target;
-      // The max is set straight to its target here, so the easing in update_weather starts with no
-      // distance left to move.
-      weather_max = weather_max_target;
+        weather_max = weather_max_target;
+      }
     }
     //--------------------------------------------------------------------------
     // * Frame Update

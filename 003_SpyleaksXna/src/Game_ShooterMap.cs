@@ -94,7 +94,7 @@ namespace Spyleaks_Xna
             this.clock = 0;
             Globals.chars_to_add = new RList<Game_Character>();
             Globals.chars_to_rem = new RList<Game_Character>();
-            this._game_speed = 1;
+            this.game_speed = 1;
             this.target_game_speed = 20;
             this.next_id = 10;
             
@@ -581,7 +581,7 @@ namespace Spyleaks_Xna
                 {
                     Globals.remove_bullets.push(b);
                 }
-                else if (Globals.game_player.laser_length > 0 && (b.pos_x - (Globals.game_player.real_x / 8)).abs() < Globals.game_player.width && b.pos_y - (Globals.game_player.real_y / 8) < Globals.game_player.height + Globals.game_player.laser_length)
+                else if (Globals.game_player.laser_length > 0 && (b.pos_x - (Globals.game_player.real_x / 8)).abs() < Globals.game_player.width && (Globals.game_player.real_y / 8) - b.pos_y > 0 && (Globals.game_player.real_y / 8) - b.pos_y < Globals.game_player.height + Globals.game_player.laser_length)
                 {
                     Globals.remove_bullets.push(b);
                 }

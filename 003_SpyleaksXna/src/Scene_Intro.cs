@@ -7,6 +7,7 @@ namespace Spyleaks_Xna
     {
         Sprite sprite;
         Window_Command command_window;
+        System.Threading.Thread loader;
         public Scene_Intro() { }
         public override void main()
         {
@@ -21,8 +22,8 @@ namespace Spyleaks_Xna
             sprite.x = Graphics.width / 2 - (32 * 4) / 2;
             sprite.y = Graphics.height / 2 + 32;
             // The database is loaded on a worker thread so the LOADING text can stay on screen.
-            // The worker itself switches the scene when it is done.
-            System.Threading.Thread t = new System.Threading.Thread(() =>
+            // update switches the scene on the game's own thread once the worker is done.
+            loader = new System.Threading.Thread(() =>
             {
                 load_database();
                 RDictionary<int,RPG.Event> old_events = Globals.data_templates.events.Clone();
@@ -37,13 +38,14 @@ namespace Spyleaks_Xna
                 // The game objects are created after the database has loaded.
                 create_game_objects();
                 check_continue();
-                command_play();
 
             });
-            t.Start();
+            loader.Start();
         }
         public override void update() {
             base.update();
+            if (!loader.IsAlive)
+                command_play();
         }
         public override void perform_transition()
         {

@@ -57,8 +57,7 @@ namespace Spyleaks_Xna
 
             // Transfers and menu calls wait while a message is shown. Scene changes are still
             // processed.
-            if (!Globals.game_message.visible &&
-                    !Globals.game_system.menu_disabled)
+            if (!Globals.game_message.visible)
             {
                 update_transfer_player();
                 update_call_menu();

@@ -125,12 +125,12 @@ namespace Spyleaks_Xna
                      this.animation_sprites.Add(sprite);
                  }
              }
-             // Position 3 centres the animation on the viewport, or on the screen when the
-             // viewport has no area. The other positions use the sprite: 0 is its top, 1 its
-             // centre and 2 its bottom.
+             // Position 3 centres the animation on the viewport, or on the screen when there is
+             // no viewport or it has no area. The other positions use the sprite: 0 is its top, 1
+             // its centre and 2 its bottom.
              if (this.animation.position == 3)
              {
-                 if (this.viewport.width * this.viewport.height == 0)
+                 if (this.viewport == null || this.viewport.width * this.viewport.height == 0)
                  {
                      this.animation_ox = Globals.x_res / 2;
                      this.animation_oy = Globals.y_res / 2;
@@ -320,12 +320,12 @@ namespace Spyleaks_Xna
              Color color;
              switch (timing.flash_scope)
              {
-                 // Flash scope 1 flashes this sprite; 2 flashes the screen for twice the duration,
-                 // but only for sprites with a viewport; 3 hides the sprite (null colour) for four
-                 // times the duration.
+                 // Flash scope 1 flashes this sprite for four ticks per animation frame of the
+                 // duration; 2 flashes the screen for twice the duration, but only for sprites with
+                 // a viewport; 3 hides the sprite (null colour) for four times the duration.
                  case 1:
                      color = timing.flash_color.Clone;
-                     base.flash(color, timing.flash_duration);
+                     base.flash(color, timing.flash_duration * 4);
                      break;
                  case 2:
                      if (this.viewport != null)

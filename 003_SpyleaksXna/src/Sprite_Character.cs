@@ -29,7 +29,9 @@ namespace Spyleaks_Xna
             initialize(viewport);
             this.character = character;
             balloon_duration = 0;
-            update();
+            // A sprite made with only a viewport has no character to show until one is given.
+            if (character != null)
+                update();
         }
         //----------------------------------------------
         public override void dispose()

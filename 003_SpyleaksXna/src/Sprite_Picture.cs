@@ -15,13 +15,13 @@ namespace Spyleaks_Xna
             base.update();
         }
         /// <summary>
-        /// Disposes the bitmap and then calls base.update, not base.dispose.
+        /// Disposes the bitmap, then the sprite without disposing the bitmap again.
         /// </summary>
         public override void dispose()
         {
 			if(bitmap != null)
 				bitmap.dispose();
-            base.update();
+            base.dispose(false);
         }
         public override void update()
         {

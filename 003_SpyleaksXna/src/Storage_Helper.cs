@@ -27,11 +27,11 @@ namespace Spyleaks_Xna
         /// </summary>
         internal static int try_load()
         {
-            FileStream op = File.Open("Save.rvdata", FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(op);
-            int result = br.ReadInt32 ();
-            op.Close();
-            return result;
+            using (FileStream op = File.Open("Save.rvdata", FileMode.Open, FileAccess.Read))
+            {
+                BinaryReader br = new BinaryReader(op);
+                return br.ReadInt32 ();
+            }
         }
         /// <summary>
         /// File layout: a bool for fullscreen, then an Int32 count followed by Int32 key and Int32
@@ -64,25 +64,27 @@ namespace Spyleaks_Xna
         /// </summary>
         internal static void try_load_options()
         {
-            FileStream op = File.Open("Options.rvdata", FileMode.Open, FileAccess.Read);
-            BinaryReader br = new BinaryReader(op);
-            RunParams.fullscreen = br.ReadBoolean();
-            int count = br.ReadInt32();
-            for (int i = 0; i < count; i++)
+            // The file is closed even when a read throws partway.
+            using (FileStream op = File.Open("Options.rvdata", FileMode.Open, FileAccess.Read))
             {
-                var key = br.ReadInt32();
-                var value = (Microsoft.Xna.Framework.Input.Keys)br.ReadInt32();
-                RunParams.Controls[key] = value;
+                BinaryReader br = new BinaryReader(op);
+                RunParams.fullscreen = br.ReadBoolean();
+                int count = br.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    var key = br.ReadInt32();
+                    var value = (Microsoft.Xna.Framework.Input.Keys)br.ReadInt32();
+                    RunParams.Controls[key] = value;
+                }
+                count = br.ReadInt32();
+                for (int i = 0; i < count; i++)
+                {
+                    var key = br.ReadInt32();
+                    var value = (Microsoft.Xna.Framework.Input.Buttons)br.ReadInt32();
+                    RunParams.Buttons[key] = value;
+                }
+                br.Close();
             }
-            count = br.ReadInt32();
-            for (int i = 0; i < count; i++)
-            {
-                var key = br.ReadInt32();
-                var value = (Microsoft.Xna.Framework.Input.Buttons)br.ReadInt32();
-                RunParams.Buttons[key] = value;
-            }
-            br.Close();
-            op.Close();
         }
 	}
 }

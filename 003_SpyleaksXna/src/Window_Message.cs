@@ -372,6 +372,18 @@ namespace Spyleaks_Xna
                         int colorid = int.Parse(color_id);
                         this.contents.font.color = this.text_color(colorid);
                         continue;
+                    case '\x0002':
+                        // The game has no gold window, so the code only takes its padding away.
+                        this.text = this.text.Remove(0, 1);
+                        continue;
+                    case '\t':
+                        // The four digits written by convert_special_characters pick the icon, 24
+                        // pixels square in rows of 16 on the Iconset sheet.
+                        int icon_index = int.Parse(this.text.Substring(0, 4));
+                        this.text = this.text.Remove(0, 4);
+                        this.contents.blt(this.contents_x, this.contents_y, Cache.system("Iconset"), new Rect(icon_index % 16 * 24, icon_index / 16 * 24, 24, 24));
+                        this.contents_x += 24;
+                        break;
                     case '\x0003':
                         this.text = this.text.Remove(0, 1);
                         // Wait codes consume their padding space and pause drawing: 15 frames for
@@ -404,9 +416,9 @@ namespace Spyleaks_Xna
                         this.contents_x += e;
                         break;
                 }
-                // Draws one character per frame unless fast mode is on. Fast mode keeps looping,
-                // but stops on a wait or in a line shown instantly.
-                if (!this.show_fast || this.line_show_fast || this.wait_count > 0)
+                // Draws one character per frame unless fast mode or a line shown instantly is on.
+                // Both keep looping, but stop on a wait.
+                if (!(this.show_fast || this.line_show_fast) || this.wait_count > 0)
                 {
                     break;
                 }

@@ -132,9 +132,7 @@ namespace RGSS_XNA {
 		public virtual void dispose() { dispose(true); }
 		public void dispose(bool bitmap_disposable) {
 			// A viewport already being disposed is skipped to avoid changing its sprite list while
-			// it tears down. Scene_Intro disposes its sprite on its loading thread, so the lock
-			// waits for a Draw in progress.
-			lock (Graphics.device_lock)
+			// it tears down.
 			if (viewport != null && !viewport.disposing) {
 				viewport.Remove(this);
 				// A non-default viewport is disposed once its last sprite leaves.

@@ -486,6 +486,7 @@ namespace Spyleaks_Xna
                 {
                     demo_window.dispose();
                     demo_sprite.dispose();
+                    level_sprite.dispose();
                 }
                 else
                 {

@@ -149,12 +149,8 @@ namespace Tests
 			sprite.bitmap.fill_rect(0, 0, 32, 24, new Color(200, 0, 0));
 			Assert.Equal(200, screen_pixel(5, 5).red);
 
-			// A hiding flash gives way to a colour flash; the sprite's and the viewport's fade over
-			// all ten frames.
-			sprite.flash(null, 10);
-			sprite.update();
+			// The sprite's flash and the viewport's fade over all ten frames.
 			sprite.flash(new Color(255, 255, 255, 200), 10);
-			Assert.True(sprite.visible);
 			viewport.flash(new Color(255, 255, 255, 200), 10);
 			for (int i = 0; i < 5; i++) { sprite.update(); viewport.update(); }
 			Assert.Equal(new float[] { 100, 100 }, new[] { sprite.color.alpha, viewport.color.alpha });

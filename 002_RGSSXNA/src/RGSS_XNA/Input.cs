@@ -390,8 +390,8 @@ namespace RGSS_XNA
                 already_triggered = false;
                 // The keys buffer starts with 10 entries and grows when more commands are tracked.
                 // Slots are reset to EMPTY after use, and EMPTY entries are skipped.
-                if (keys.Length < command_repeats.Count) Array.Resize(ref keys, command_repeats.Count);
                 int tracked = command_repeats.Count;
+                if (keys.Length < tracked) Array.Resize(ref keys, tracked);
                 command_repeats.Keys.CopyTo(keys, 0);
                 for (int i = 0; i < tracked; i++)
                 {

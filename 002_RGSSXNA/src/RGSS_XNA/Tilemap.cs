@@ -300,22 +300,14 @@ namespace RGSS_XNA
                 else if (newI == (lastI - 1 + sizeinMaxiTilesX) % sizeinMaxiTilesX)
                     ShiftGridRight(newI, newJ);
                 else if (newI != lastI)
-                {
-                    foreach (Tile t in MaxiTiles)
-                        t.dispose(bitmaps);
                     InitializeGrid(this.ox, this.oy);
-                }
                 lastI = newI;
                 if (newJ == (lastJ + 1 + sizeinMaxiTilesY) % sizeinMaxiTilesY)
                     ShiftGridUp(newI, newJ);
                 else if (newJ == (lastJ - 1 + sizeinMaxiTilesY) % sizeinMaxiTilesY)
                     ShiftGridDown(newI, newJ);
                 else if (newJ != lastJ)
-                {
-                    foreach (Tile t in MaxiTiles)
-                        t.dispose(bitmaps);
                     InitializeGrid(this.ox, this.oy);
-                }
                 lastJ = newJ;
             }
 
@@ -890,7 +882,7 @@ namespace RGSS_XNA
         /// <summary>
         /// Places the window so the camera's block is first. Adding the map width first makes
         /// negative ox wrap. For example, ox=-32 on a 1600-pixel map gives 1568/128, which is block
-        /// 12.
+        /// 12. Blocks of an earlier placement are disposed as they are replaced.
         /// </summary>
         private void InitializeGrid(int oPosX, int oPosY)
         {
@@ -900,6 +892,11 @@ namespace RGSS_XNA
             {
                 for (int j = 0; j < MTsizey; j++)
                 {
+                    if (MaxiTiles[i, j, 0] != null)
+                    {
+                        MaxiTiles[i, j, 0].dispose(bitmaps);
+                        MaxiTiles[i, j, 1].dispose(bitmaps);
+                    }
                     MaxiTiles[i, j, 0] = CreateMaxiTile(i + lastI, j + lastJ, false);
                     MaxiTiles[i, j, 1] = CreateMaxiTile(i + lastI, j + lastJ, true);
                 }

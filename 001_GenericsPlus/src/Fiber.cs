@@ -9,7 +9,7 @@ namespace GenericsPlus
 	/// </summary>
 	public class Fiber
 	{
-		private Thread t;
+		private Thread thread;
 		/// <summary>
 		/// Keyed by worker thread so the static yield can find the events of the fiber it runs on.
 		/// </summary>
@@ -36,20 +36,20 @@ namespace GenericsPlus
 
 		public void start_task(object action)
 		{
-			t = Thread.CurrentThread;
+			thread = Thread.CurrentThread;
 			// Pool threads are reused, so an existing event pair for this thread is taken over
 			// instead of replaced, cleared of any signal left by a fiber aborted on it.
-			if (!master_event_dic.ContainsKey(t))
+			if (!master_event_dic.ContainsKey(thread))
 			{
 				master_event = new AutoResetEvent(false);
-				master_event_dic[t] = master_event;
+				master_event_dic[thread] = master_event;
 				slave_event = new AutoResetEvent(false);
-				slave_event_dic[t] = slave_event;
+				slave_event_dic[thread] = slave_event;
 			}
 			else
 			{
-				master_event = master_event_dic[t];
-				slave_event = slave_event_dic[t];
+				master_event = master_event_dic[thread];
+				slave_event = slave_event_dic[thread];
 				master_event.Reset();
 				slave_event.Reset();
 			}
@@ -90,9 +90,9 @@ namespace GenericsPlus
     public void resume()
     {
       if (finished) return;
-      if (HasFlag(t.ThreadState, ThreadState.Unstarted))
+      if (HasFlag(thread.ThreadState, ThreadState.Unstarted))
       {
-        t.Start();
+        thread.Start();
         // block master until slave fires master event
         master_event.WaitOne();
       }
@@ -110,18 +110,18 @@ namespace GenericsPlus
 
     public ThreadState State
     {
-      get { return t.ThreadState; }
+      get { return thread.ThreadState; }
     }
 
     public void abort()
     {
       // The pool thread of a finished fiber runs other work, which is left alone.
       if (finished) return;
-      if(HasFlag(t.ThreadState,ThreadState.Unstarted)) t.Start();
+      if(HasFlag(thread.ThreadState,ThreadState.Unstarted)) thread.Start();
       else slave_event.Set(); // Resume the slave thread
       // Gives the resumed thread a moment to run before the abort check.
       Thread.Sleep(1);
-      if(!finished) t.Abort(); //Abort the thread
+      if(!finished) thread.Abort(); //Abort the thread
     }
   }
 }

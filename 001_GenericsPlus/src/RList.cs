@@ -82,10 +82,10 @@ namespace GenericsPlus
 		}
 		public RList<T> Union(RList<T> other)
 		{
-			RList<T> temp2 = new RList<T>(this as IEnumerable<T>);
+			RList<T> temp = new RList<T>(this);
 			foreach(T ot in other)
-			if(!temp2.Contains(ot)) temp2.Add(ot);
-			return(temp2);
+			if(!temp.Contains(ot)) temp.Add(ot);
+			return(temp);
 		}
 
 		public void Each_with_index(Action<T, int> action)
@@ -185,13 +185,13 @@ namespace GenericsPlus
 		}
 		public RList<T> Concat(RList<T> b)
 		{
-			RList<T> temp = new RList<T>(this as IEnumerable<T>);
+			RList<T> temp = new RList<T>(this);
 			temp.AddRange(b);
 			return(temp);
 		}
 		public RList<T> Concat(T b)
 		{
-			RList<T> temp = new RList<T>(this as IEnumerable<T>);
+			RList<T> temp = new RList<T>(this);
 			temp.Add(b);
 			return(temp);
 		}

@@ -97,9 +97,7 @@ namespace Spyleaks_Xna
 
         public bool can_walk(int x, int y)
         {
-            bool result = passable(x, y);
-
-            return result;
+            return passable(x, y);
         }
 
         /// <summary>
@@ -503,20 +501,12 @@ namespace Spyleaks_Xna
             {
                 if (Globals.game_variables[41] > 0)
                 {
-                    Game_Variables game_variables = Globals.game_variables;
-                    int index = 41;
-                    int key_ = index;
-                    int new_value = game_variables[key_] - 1;
-                    game_variables[key_] = new_value;
+                    Globals.game_variables[41] -= 1;
                     shoot_event(64);
                 }
                 else if (Globals.game_variables[42] > 0)
                 {
-                    Game_Variables game_variables = Globals.game_variables;
-                    int index = 42;
-                    int key_ = index;
-                    int new_value = game_variables[key_] - 1;
-                    game_variables[key_] = new_value;
+                    Globals.game_variables[42] -= 1;
                     shoot_event(65);
                 }
                 else
@@ -529,10 +519,8 @@ namespace Spyleaks_Xna
         public void shoot_event(int new_id)
         {
             // The projectile event spawns on the player's tile, facing the same way as the player.
-            int ix = x;
-            int iy = y;
             shoot_se.play();
-            Game_Event event_ = Globals.game_map.spawn_event(new_id, ix, iy);
+            Game_Event event_ = Globals.game_map.spawn_event(new_id, x, y);
             event_.set_direction(direction);
         }
 

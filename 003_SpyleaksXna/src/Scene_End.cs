@@ -70,20 +70,20 @@ namespace Spyleaks_Xna
         }
         public void create_command_window()
         {
-            Bitmap a = Cache.picture("Pause");
+            Bitmap img = Cache.picture("Pause");
             command_sprite = new Sprite();
-            command_sprite.bitmap = a;
+            command_sprite.bitmap = img;
             // Centers the pause picture on a 640x360 screen. For example, a 300x200 picture lands
             // at (170, 80).
-            command_sprite.x = (640 - a.width) / 2;
-            command_sprite.y = (360 - a.height) / 2;
+            command_sprite.x = (640 - img.width) / 2;
+            command_sprite.y = (360 - img.height) / 2;
             command_sprite.z = 25;
-            string text = Spyleaks_Xna.Vocab.cancel;
-            string text2 = Spyleaks_Xna.Vocab.to_title;
+            string cancel_text = Spyleaks_Xna.Vocab.cancel;
+            string to_title_text = Spyleaks_Xna.Vocab.to_title;
             command_window = new Window_Command(172, new string[]
             {
-                text,
-                text2
+                cancel_text,
+                to_title_text
             });
             // The command window sits inside the pause picture, offset 8 px right and 24 px down.
             // It starts closed and transparent so that only the picture frame shows.

@@ -37,9 +37,9 @@ namespace Spyleaks_Xna
 
             logos = new RList<Texture2D>
                 {
-                    (Texture2D)Cache.system("HBlogo"),
-                    (Texture2D)Cache.system("BFlogo"),
-                    (Texture2D)Cache.system("VTlogo")
+                    Cache.system("HBlogo"),
+                    Cache.system("BFlogo"),
+                    Cache.system("VTlogo")
 
                 };
             // Seeding with the current second picks how many places the list is rotated, which
@@ -52,7 +52,7 @@ namespace Spyleaks_Xna
             }
 
             back = new Sprite();
-            back.bitmap = new Bitmap((Texture2D)Cache.system("white_dirt"));
+            back.bitmap = new Bitmap(Cache.system("white_dirt"));
             logo = new Sprite();
             // This first rotate shifts the list once more before its result is shown.
             logo.bitmap = new Bitmap(logos.rotate(true));
@@ -90,9 +90,9 @@ namespace Spyleaks_Xna
                     // the midpoint the logo moves out to the left, reaching -width at the swap;
                     // below it, the new logo moves in from -0.9 of its width toward 0.
                     if (fade_duration > HFADE_DURATION)
-                        logo.x = (int)((-1 + (float)(fade_duration - HFADE_DURATION) / 10) * logo.width);
+                        logo.x = (int)((-1 + (float)(fade_duration - HFADE_DURATION) / HFADE_DURATION) * logo.width);
                     else
-                        logo.x = (int)((-1 + (float)(HFADE_DURATION - fade_duration) / 10) * logo.width);
+                        logo.x = (int)((-1 + (float)(HFADE_DURATION - fade_duration) / HFADE_DURATION) * logo.width);
                 }
             }
             else

@@ -145,10 +145,10 @@ namespace Spyleaks_Xna
             {
                 return;
             }
-            string a;
-            if ((a = Globals.game_temp.next_scene) != null)
+            string next_scene;
+            if ((next_scene = Globals.game_temp.next_scene) != null)
             {
-                switch (a)
+                switch (next_scene)
                 {
                     case "menu":
                         this.call_menu();

@@ -141,10 +141,10 @@ namespace Spyleaks_Xna
             if (!Globals.game_player.transfer)
                 return;
             // Once Fade Out and Terminate
-            bool w = Graphics.brightness > 0;
+            bool checkFade = Graphics.brightness > 0;
             // Fades only when the screen is visible, so a transfer that starts on a black screen
             // stays black.
-            if (w) fadeout(30);
+            if (checkFade) fadeout(30);
             // The spriteset is rebuilt after the transfer because its sprites are made from the
             // events of the map that is current at build time.
             spriteset.dispose();
@@ -159,7 +159,7 @@ namespace Spyleaks_Xna
             // New Spriteset Map Creation
             spriteset = new Spriteset_Shootemap();
             // Once Fade In
-            if (w) fadein(30);
+            if (checkFade) fadein(30);
             // Clears input held during the blocking transfer, so it does not act on the first
             // frame afterward.
             Input.update();

@@ -261,10 +261,10 @@ namespace Spyleaks_Xna
         { // menu selection window
             Sound.play_cursor();
             level_windows[selected_level_window].active = false;
-            int swap = level_windows[selected_level_window].index;
+            int row_index = level_windows[selected_level_window].index;
             level_windows[selected_level_window].index = -1;
             selected_level_window = val;
-            level_windows[selected_level_window].index = swap;
+            level_windows[selected_level_window].index = row_index;
             level_windows[selected_level_window].active = true;
         }
 
@@ -418,7 +418,7 @@ namespace Spyleaks_Xna
                 demo_sprite.y = 8;
                 demo_sprite.z = 25;
                 // The single demo column spans the whole demo picture.
-                int number = demo_sprite.bitmap.width;
+                int column_width = demo_sprite.bitmap.width;
                 RList<string> levels = new RList<string>();
                 // The demo lists levels 0 to 10, each enabled only if it is at or below the unlock
                 // level.
@@ -426,7 +426,7 @@ namespace Spyleaks_Xna
                 {
                     levels.push(Restart_List.start_data(j).name);
                 }
-                demo_window = new Window_Command(number + 24, levels.ToArray(), 1, 11, 26);
+                demo_window = new Window_Command(column_width + 24, levels.ToArray(), 1, 11, 26);
                 demo_window.x = demo_sprite.x;
                 demo_window.y = 24;
                 demo_window.opacity = 0;
@@ -442,7 +442,7 @@ namespace Spyleaks_Xna
             } else {
                 // The picture is split into five equal columns, and each window is placed over its
                 // own slice.
-                int number = level_sprite.bitmap.width / 5;
+                int column_width = level_sprite.bitmap.width / 5;
                 for(int i=0;i<5;i++) {
                      RList<string> levels = new RList<string>();
                      for(int j=0;j<11;j++) {
@@ -450,8 +450,8 @@ namespace Spyleaks_Xna
                         // lists 100 to 110.
                         levels.push(Restart_List.start_data( (i + 1)*100 + j).name);
                      }
-                     level_windows.push(new Window_Command(number + 24, levels.ToArray(), 1, 11, 26));
-                     level_windows[i].x = level_sprite.x + number * i;
+                     level_windows.push(new Window_Command(column_width + 24, levels.ToArray(), 1, 11, 26));
+                     level_windows[i].x = level_sprite.x + column_width * i;
                      level_windows[i].y = 24;
                      level_windows[i].opacity = 0;
                      level_windows[i].index = -1;

@@ -144,11 +144,11 @@ namespace Spyleaks_Xna
                 key.mapId = map_id;
                 key.eventId = @event.id;
                 key.character = condition.self_switch_ch;
-                int num = key.character - 65;
-                if (!selfSwitches[num])
+                int switch_index = key.character - 65;
+                if (!selfSwitches[switch_index])
                 {
-                    selfSwitches[num + 4] = Globals.game_self_switches[key];
-                    selfSwitches[num] = true;
+                    selfSwitches[switch_index + 4] = Globals.game_self_switches[key];
+                    selfSwitches[switch_index] = true;
                 }
                 if (!selfSwitches[condition.self_switch_ch - 65 + 4])
                 {
@@ -217,7 +217,7 @@ namespace Spyleaks_Xna
 
         public void refresh()
         {
-            RPG.Event.Page a = null;
+            RPG.Event.Page new_page = null;
             if (!erased)
             {
                 // Pages are scanned from last to first, so the highest-numbered page whose
@@ -227,16 +227,16 @@ namespace Spyleaks_Xna
                 {
                     if (conditions_met(current))
                     {
-                        a = current;
+                        new_page = current;
                         break;
                     }
                 }
                 // Setup runs only when the chosen page changes. This keeps the move route index
                 // and interpreter state from being reset on every refresh.
-                if (a != page)
+                if (new_page != page)
                 {
                     clear_starting();
-                    setup(a);
+                    setup(new_page);
                     // An autorun or touch page starts immediately when it becomes active, even
                     // during initialize.
                     check_event_trigger_auto();
@@ -249,7 +249,7 @@ namespace Spyleaks_Xna
             // Real coordinates are divided by 8 to compare them with the player's size. The
             // player's box is scaled to 3/4 and widened by radius. For example, with width 32 and
             // radius 1, the x gap must be under 25 units, which is 200 real units.
-            if (trigger == 2 && (Extensions.abs((real_x - Globals.game_player.real_x) / 8)) < (float)Globals.game_player.width * 0.75f + (float)radius && (Extensions.abs((real_y - Globals.game_player.real_y) / 8 - radius / 2)) < (float)Globals.game_player.height * 0.75f + (float)radius)
+            if (trigger == 2 && (Extensions.abs((real_x - Globals.game_player.real_x) / 8)) < Globals.game_player.width * 0.75f + radius && (Extensions.abs((real_y - Globals.game_player.real_y) / 8 - radius / 2)) < Globals.game_player.height * 0.75f + radius)
             {
                 start();
             }
@@ -309,10 +309,10 @@ namespace Spyleaks_Xna
         /// </summary>
         public bool control_selfswitch(char switch_ch, int true_if_zero)
         {
-            int num = switch_ch - 65;
-            selfSwitches[num] = true;
+            int switch_index = switch_ch - 65;
+            selfSwitches[switch_index] = true;
             // Offset 4 is the value slot that pairs with the "loaded" flag above it.
-            selfSwitches[num + 4] = (true_if_zero == 0);
+            selfSwitches[switch_index + 4] = (true_if_zero == 0);
             // Refresh re-evaluates the pages at once, so the new switch value can change the
             // active page in this same call.
             refresh();
@@ -355,11 +355,11 @@ namespace Spyleaks_Xna
                 real_y += Globals.game_shootemap.game_speed / 10 * 3;
                 // The enemy weaves around its spawn column. The amplitude is 384, which is 1.5
                 // tiles, and the phase advances by 1 radian per 200 real units of descent.
-                real_x = (int)((double)(@event.x * 256) + (384.0 * Math.Sin((double)((float)real_y / 200f))));
+                real_x = (int)(@event.x * 256 + (384.0 * Math.Sin(real_y / 200f)));
                 break;
             case 1:
                 real_y += Globals.game_shootemap.game_speed / 10 * 2;
-                real_x = (int)((double)(@event.x * 256) + (384.0 * Math.Sin((double)((float)real_y / 200f))));
+                real_x = (int)(@event.x * 256 + (384.0 * Math.Sin(real_y / 200f)));
                 break;
             case 2:
                 real_y += Globals.game_shootemap.game_speed / 10 * 2;
@@ -695,15 +695,15 @@ namespace Spyleaks_Xna
                 // The ring has 8 directions, but the loop fires only 7, leaving one gap. The phase
                 // rotates by 1/6 of a step every 40 clock ticks and wraps after 6. Bullets start
                 // 192 real units (24*8) from the centre and move at speed 4 along the same angle.
-                int num = 8;
-                double num2 = 6.2831853071795862 / (double)num;
-                double num3 = num2 * ((double)(Globals.game_shootemap.clock / 40 % 6) / 6.0);
-                for (int i = 0; i < num - 1; i++)
+                int directions = 8;
+                double step_angle = 6.2831853071795862 / directions;
+                double angle = step_angle * ((Globals.game_shootemap.clock / 40 % 6) / 6.0);
+                for (int i = 0; i < directions - 1; i++)
                 {
-                    num3 -= num2;
-                    double num4 = Math.Cos(num3);
-                    double num5 = Math.Sin(num3);
-                    Globals.game_shootemap.add_enemy_bullet(real_x + (int)(num4 * 24.0 * 8.0), real_y + (int)(num5 * 24.0 * 8.0), (int)(num4 * 4.0), (int)(num5 * 4.0));
+                    angle -= step_angle;
+                    double cos = Math.Cos(angle);
+                    double sin = Math.Sin(angle);
+                    Globals.game_shootemap.add_enemy_bullet(real_x + (int)(cos * 24.0 * 8.0), real_y + (int)(sin * 24.0 * 8.0), (int)(cos * 4.0), (int)(sin * 4.0));
                 }
                 recoil = 40;
                 RGSS_XNA.Sound.play_SE("Audio/SE/Shoot_Enemy", 80, 0);
@@ -1000,11 +1000,11 @@ namespace Spyleaks_Xna
         /// </summary>
         public void split(int new_event, int new_count)
         {
-            int num = 192;
-            int num2 = real_x - new_count * num;
+            int half_spacing = 192;
+            int start_x = real_x - new_count * half_spacing;
             for (int i = 0; i < new_count; i++)
             {
-                int x = num2 + 2 * num * i;
+                int x = start_x + 2 * half_spacing * i;
                 int y = real_y;
                 Globals.game_shootemap.spawn_event(new_event, x, y);
             }
@@ -1030,7 +1030,7 @@ namespace Spyleaks_Xna
 
         public void align_laser_part_center()
         {
-            align_to_player(24f + (float)Globals.game_player.laser_length / 2f);
+            align_to_player(24f + Globals.game_player.laser_length / 2f);
             // Integer division by 32 is used, so a laser shorter than 32 gives zoom 0.
             zoom_y = Globals.game_player.laser_length / 32;
         }

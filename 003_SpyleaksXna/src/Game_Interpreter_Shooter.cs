@@ -646,7 +646,7 @@ namespace Spyleaks_Xna
                     break;
             }
             // Move to index of judgment result
-            branch[indent] = (object)result;
+            branch[indent] = result;
             if ((bool)branch[indent] == true)
             {
                 // On success the stored result is removed. The else branch then finds no entry and
@@ -1024,9 +1024,9 @@ namespace Spyleaks_Xna
             }
             else // Variables
             {
-                map_id = (int)Globals.game_variables[(int)@params[1]];
-                x = (int)Globals.game_variables[(int)@params[2]];
-                y = (int)Globals.game_variables[(int)@params[3]];
+                map_id = Globals.game_variables[(int)@params[1]];
+                x = Globals.game_variables[(int)@params[2]];
+                y = Globals.game_variables[(int)@params[3]];
             }
             direction = (int)@params[4];
 
@@ -1419,7 +1419,6 @@ namespace Spyleaks_Xna
             // Reduce hp of actor
             foreach (Game_Actor actor in iterate_actor_id((int)@params[0]))
             {
-                int old_hp = actor.hp;
                 if (actor.dead == false)
                 {
                     // If over kill prevention flag is valid
@@ -1547,12 +1546,12 @@ namespace Spyleaks_Xna
             // A script spans this line and every following 655 continuation line. They are joined
             // with newlines and index ends on the last one. If the list ends right after them,
             // index + 1 goes out of range.
-            string script = (string)((object[])list[index].parameters)[0] + "\n";
+            string script = (string)list[index].parameters[0] + "\n";
             while (true)
             {
                 if (list[index + 1].code == 655)
                 {
-                    script += (string)((object[])list[index + 1].parameters)[0] + "\n";
+                    script += (string)list[index + 1].parameters[0] + "\n";
                     index += 1;
                 }
                 else
@@ -1702,7 +1701,7 @@ namespace Spyleaks_Xna
             if (event_id > 0)
             {
                 SelfSwitchKey key = new SelfSwitchKey(map_id, event_id, switch_ch);
-                Globals.game_self_switches[key] = (int)value == 0;
+                Globals.game_self_switches[key] = value == 0;
             }
 
             Globals.game_shootemap.need_refresh = true;
@@ -1731,14 +1730,14 @@ namespace Spyleaks_Xna
         {
             // Two copies of event 132 are spawned 256 units to either side of the current event,
             // at the same height.
-            Game_Event_Shooter split_left = Globals.game_shootemap.spawn_event(132, current_event.real_x + 256, current_event.real_y);
+            Game_Event_Shooter split_right = Globals.game_shootemap.spawn_event(132, current_event.real_x + 256, current_event.real_y);
             // Speed becomes 1.5 times the parent's absolute speed, halved before it is tripled.
             // With integer speed 5, that gives 5/2*3 = 6. One copy gets the positive value and the
             // other the negated one.
-            split_left.speed_x = (current_event.speed_x).abs() / 2 * 3;
+            split_right.speed_x = (current_event.speed_x).abs() / 2 * 3;
 
-            Game_Event_Shooter split_right = Globals.game_shootemap.spawn_event(132, current_event.real_x - 256, current_event.real_y);
-            split_right.speed_x = -(current_event.speed_x).abs() / 2 * 3;
+            Game_Event_Shooter split_left = Globals.game_shootemap.spawn_event(132, current_event.real_x - 256, current_event.real_y);
+            split_left.speed_x = -(current_event.speed_x).abs() / 2 * 3;
         }
     }
 }

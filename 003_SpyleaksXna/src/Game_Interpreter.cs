@@ -175,8 +175,7 @@ namespace Spyleaks_Xna
                               // A false return from a command means "stop for this frame without
                               // advancing"; the command is retried next update unless it moved
                               // index itself.
-                              bool execute = this.execute_command();
-                              if (!execute)
+                              if (!this.execute_command())
                               {
                                   return;
                               }
@@ -219,7 +218,7 @@ namespace Spyleaks_Xna
                               // Party
                               foreach (Game_Actor actor_battler in Globals.game_party.members)
                               {
-                                  actor = (Game_Actor)actor_battler;
+                                  actor = actor_battler;
                                   yield return actor;
                               }
                           }
@@ -472,7 +471,7 @@ namespace Spyleaks_Xna
                                       this.index++;
                                       while (this.list[this.index].code == 401) // When text data continues
                                       {
-                                          Globals.game_message.texts.Add((string)((object[])this.list[this.index].parameters)[0]);
+                                          Globals.game_message.texts.Add((string)this.list[this.index].parameters[0]);
                                           this.index++;
                                       }
                                       if (this.list[this.index].code == 102) // If next event command is [show options]
@@ -843,7 +842,7 @@ namespace Spyleaks_Xna
                                   for (int i = 0; i < this.list.Length; i++)
                                   {
                                       // Search for event command in jump destination
-                                      if (this.list[i].code == 118 && (string)((object[])(this.list[i].parameters))[0] == label_name)
+                                      if (this.list[i].code == 118 && (string)this.list[i].parameters[0] == label_name)
                                       {
                                           // index is set to the label line itself, and the index++
                                           // after this return continues on the line after it.
@@ -1500,9 +1499,6 @@ namespace Spyleaks_Xna
 
                                   foreach (Game_Actor actor in iterate_actor_id((int)this.@params[0]))
                                   {
-                                      // This variable is never read; dead actors are left as they
-                                      // are.
-                                      int maxhp = actor.hp;
                                       // No change if already dead
                                       if (!actor.dead)
                                       {
@@ -2292,8 +2288,8 @@ namespace Spyleaks_Xna
                     break;
             }
 
-            RList<Game_Event> list = Globals.game_map.events_xy(cx, cy);
-            foreach (Game_Event ev in list)
+            RList<Game_Event> events = Globals.game_map.events_xy(cx, cy);
+            foreach (Game_Event ev in events)
             {
                 // The narcotic and jamming bullets match names anywhere in them with Contains,
                 // while the hit_event helpers need the name to start with "GUARD".
@@ -2330,8 +2326,8 @@ namespace Spyleaks_Xna
                     break;
             }
 
-            RList<Game_Event> list = Globals.game_map.events_xy(cx, cy);
-            foreach (Game_Event ev in list)
+            RList<Game_Event> events = Globals.game_map.events_xy(cx, cy);
+            foreach (Game_Event ev in events)
             {
                 if (ev.name.Contains("ROBOT"))
                 {

@@ -53,7 +53,7 @@ namespace RGSS_XNA
 		/// <summary>
 		/// A bitmap converts to its texture, which may be null.
 		/// </summary>
-		public static implicit operator Texture2D(Bitmap op1) { return op1.tex; }
+		public static implicit operator Texture2D(Bitmap bitmap) { return bitmap.tex; }
 		public void dispose() { }
 
 		private void draw_text(int x, int y, int width, int height, string text, int padding) {
@@ -103,14 +103,13 @@ namespace RGSS_XNA
 				case 2: draw_text((Rect)args[0], to_string(args[1]), 0); break;
 				case 3: draw_text((Rect)args[0], to_string(args[1]), (int)args[2]); break;
 				case 6: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], args[4].ToString(), (int)args[5]); break;
-				case 5: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], to_string(args[4]), (int)0); break;
+				case 5: draw_text((int)args[0], (int)args[1], (int)args[2], (int)args[3], to_string(args[4]), 0); break;
 			}
 		}
 		private string to_string(object p) { if (p is string) { return (string)p; } return p.ToString(); }
 
 		public TextSize text_size(string str) {
-			TextSize t = new TextSize(font.spriteFont.MeasureString(str) * font.scale);
-			return t;
+			return new TextSize(font.spriteFont.MeasureString(str) * font.scale);
 		}
 		public Color get_pixel(int x, int y) {
 			Microsoft.Xna.Framework.Color[] c = new Microsoft.Xna.Framework.Color[1];
@@ -122,15 +121,15 @@ namespace RGSS_XNA
             Graphics.gradient_fill_rect(ref tex, rect, color1, color2, vertical);
         }
         public void gradient_fill_rect(Rect rect, Color color1, Color color2) { gradient_fill_rect(rect, color1, color2, false); }
-        public void fill_rect(Rect rect, Color color1) {
+        public void fill_rect(Rect rect, Color color) {
             // Fills are always drawn with a fixed 0.5 factor passed to Graphics.fill_rect.
-            Graphics.fill_rect(ref tex, rect, color1, 0.5f);
+            Graphics.fill_rect(ref tex, rect, color, 0.5f);
         }
 
 
 		public void gradient_fill_rect(int x, int y, int width, int height, Color color1, Color color2) { gradient_fill_rect(new Rect(x, y, width, height), color1, color2); }
-        public void fill_rect(int x, int y, int width, int height, Color gauge_back_color) {
-			fill_rect(new Rect(x, y, width, height), gauge_back_color);
+        public void fill_rect(int x, int y, int width, int height, Color color) {
+			fill_rect(new Rect(x, y, width, height), color);
 		}
 		public void blt(int x, int y, Bitmap bitmap, Rect rect, byte alpha) {
 			Graphics.blt(ref tex, x, y, bitmap, rect, alpha);
@@ -174,8 +173,8 @@ namespace RGSS_XNA
 			get { return tex != null; }
 		}
 
-        public void save(string p) {
-			tex.SavePngShort(p);
+        public void save(string path) {
+			tex.SavePngShort(path);
         }
 
         public override string ToString() {
@@ -184,8 +183,8 @@ namespace RGSS_XNA
             return base.ToString();
         }
 
-        public void change_name(string p) {
-			tex.Name = p;
+        public void change_name(string name) {
+			tex.Name = name;
         }
 
         internal bool is_pow2() {

@@ -42,9 +42,9 @@ namespace RGSS_XNA
             Font.fonts = new SpriteFont[] { Content.Load<SpriteFont>("Graphics/Font/Gothic14"), Content.Load<SpriteFont>("Graphics/Font/Gothic48") };
             TextureMissing = Content.Load<Texture2D>("Graphics/Missing");
         }
-        public static T1 load_data<T1>(string p)
+        public static T1 load_data<T1>(string path)
         {
-            return Content.Load<T1>(p);
+            return Content.Load<T1>(path);
         }
         /// <summary>
         /// null, "" and "nil" each get a new, uncached empty Bitmap on every call.

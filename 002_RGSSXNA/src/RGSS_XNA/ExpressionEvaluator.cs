@@ -17,8 +17,7 @@ namespace RGSS_XNA {
 			SimplificationReturnValue result = _parser.Simplify(script, caller, global_type);
 			// Double results are boxed as double and everything else as the integer value, so
 			// callers must check the runtime type rather than assume one numeric type.
-			object output = result.ReturnType == ReturnType.Double ? (object)result.DoubleValue : result.IntValue;
-			return output;
+			return result.ReturnType == ReturnType.Double ? (object)result.DoubleValue : result.IntValue;
 		}
 	}
 }

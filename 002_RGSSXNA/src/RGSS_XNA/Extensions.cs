@@ -166,8 +166,7 @@ namespace RGSS_XNA
             float value = float.MinValue;
             foreach (var item in a)
             {
-                float item2 = (float)item;
-                if (item2 > value) value = item2;
+                if (item > value) value = item;
             }
             return value;
         }
@@ -176,8 +175,7 @@ namespace RGSS_XNA
             float value = float.MaxValue;
             foreach (var item in a)
             {
-                float item2 = (float)item;
-                if (item2 < value) value = item2;
+                if (item < value) value = item;
             }
             return value;
         }
@@ -229,7 +227,7 @@ namespace RGSS_XNA
         /// </summary>
         public static float WrapAngle(this float angle)
         {
-            angle = angle % (float)MathHelper.TwoPi;
+            angle = angle % MathHelper.TwoPi;
             if (Math.Abs(angle) > MathHelper.Pi)
             {
                 angle -= Math.Sign(angle) * 2 * MathHelper.Pi;

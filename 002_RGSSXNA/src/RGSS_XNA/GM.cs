@@ -101,8 +101,7 @@ namespace RGSS_XNA
         }
         public static string slice(string text, int start, int end)
         {
-            string sliced = text.Substring(start, end - start);
-            return sliced;
+            return text.Substring(start, end - start);
         }
         public static string slice(string text, string pattern)
         {

@@ -168,9 +168,7 @@ namespace RGSS_XNA {
 			if (float.IsNaN(H))
 				H = 0;
 
-			float[] HSV = new float[3] { H, S, V };
-
-			return HSV;
+			return new float[3] { H, S, V };
 		}
 	}
 }

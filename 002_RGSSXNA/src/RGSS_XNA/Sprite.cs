@@ -189,10 +189,10 @@ namespace RGSS_XNA {
 		/// Orders by z, then y, then creation priority, so no two distinct sprites compare equal.
 		/// </summary>
 		public int CompareTo(object obj) {
-			Sprite obj2 = (Sprite)obj;
-			if (z != obj2.z) { return z.CompareTo(obj2.z); }
-			if (y != obj2.y) { return y.CompareTo(obj2.y); }
-			return priority.CompareTo(obj2.priority);
+			Sprite other = (Sprite)obj;
+			if (z != other.z) { return z.CompareTo(other.z); }
+			if (y != other.y) { return y.CompareTo(other.y); }
+			return priority.CompareTo(other.priority);
 		}
 		#endregion
 

@@ -15,7 +15,7 @@ namespace RGSS_XNA
         {
             if (character >= 'a' && character <= 'z')
             {
-                character = (char)((int)character - ('a' - 'A'));
+                character = (char)(character - ('a' - 'A'));
             }
             return character;
         }
@@ -32,7 +32,7 @@ namespace RGSS_XNA
 
         public static string MyReplace(this string originale, string oldValue, string newValue)
         {
-            return originale.Replace(@oldValue, @newValue);
+            return originale.Replace(oldValue, newValue);
         }
 
         /// <summary>

@@ -35,16 +35,16 @@ namespace RGSS_XNA
         public static Texture2D MultiCrop(this Texture2D source, GraphicsDevice device, Rectangle rect, int n)
         {
             var result = new Texture2D(device, rect.Width * n, rect.Height);
-            var pred_rect = rect;
-            pred_rect.X = 0;
-            pred_rect.Y = 0;
+            var dest_rect = rect;
+            dest_rect.X = 0;
+            dest_rect.Y = 0;
             for (int i = 0; i < n; i++)
             {
                 var subSection = new Microsoft.Xna.Framework.Color[rect.Width * rect.Height];
                 source.GetData(0, rect, subSection, 0, subSection.Length);
                 rect.Offset(source.Width / n, 0);
-                result.SetData(0, pred_rect , subSection, 0, subSection.Length);
-                pred_rect.Offset(pred_rect.Width, 0);
+                result.SetData(0, dest_rect , subSection, 0, subSection.Length);
+                dest_rect.Offset(dest_rect.Width, 0);
             }
             return result;
         }

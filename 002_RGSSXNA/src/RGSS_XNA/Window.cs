@@ -132,8 +132,8 @@ namespace RGSS_XNA {
 		}
 
 		private static Texture2D render(int w, int h, Action draw) {
-			Texture2D t = new RenderTarget2D(Graphics.Device, w, h, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
-			Graphics.ClearAndSetRenderTarget((RenderTarget2D)t, Color.Transparent);
+			RenderTarget2D t = new RenderTarget2D(Graphics.Device, w, h, false, SurfaceFormat.Color, DepthFormat.None, 0, RenderTargetUsage.PreserveContents);
+			Graphics.ClearAndSetRenderTarget(t, Color.Transparent);
 			Graphics.SpriteBatch.Begin();
 			draw();
 			Graphics.SpriteBatch.End();

@@ -64,8 +64,7 @@ namespace RPG
     /// </summary>
     public object Clone()
     {
-      object clone=this.MemberwiseClone();
-      return clone;
+      return this.MemberwiseClone();
     }
 
     [Serializable]
@@ -153,24 +152,24 @@ namespace RPG
 
           int indent = EventList[index].indent;
 
-          // The indent offset is applied to cl2, which holds clones of the commands, and cl2 is
-          // inserted, so the common event's own commands keep their indent.
-          EventCommand[] cl2 = Array.ConvertAll(commonevents[(int)command.parameters[0]].list, ce => (EventCommand)ce.Clone());
-          foreach (EventCommand ce2 in cl2)
-            ce2.indent += indent;
+          // The indent offset is applied to clones, which holds copies of the commands, and clones
+          // is inserted, so the common event's own commands keep their indent.
+          EventCommand[] clones = Array.ConvertAll(commonevents[(int)command.parameters[0]].list, ce => (EventCommand)ce.Clone());
+          foreach (EventCommand clone in clones)
+            clone.indent += indent;
           EventList.RemoveAt(index);
-          EventList.InsertRange(index, cl2);
+          EventList.InsertRange(index, clones);
         }
 
         // Code 0 entries left by each inlined list are removed here so that only one terminator
         // ends the page.
-        List<EventCommand> ecl = new List<EventCommand>();
+        List<EventCommand> kept = new List<EventCommand>();
         foreach (EventCommand com in EventList)
           if (com.code != 0)
-            ecl.Add(com);
-        ecl.Add(new EventCommand());
+            kept.Add(com);
+        kept.Add(new EventCommand());
         
-        this.list = ecl.ToArray();
+        this.list = kept.ToArray();
       }
 
       /// <summary>

@@ -202,8 +202,7 @@ namespace RGSS_XNA
             old_stick_states[1] = stick_states[1];
             if (gamepad.IsConnected)
             {
-                var sticks = gamepad.ThumbSticks;
-                TestStick(sticks.Left, 0);
+                TestStick(gamepad.ThumbSticks.Left, 0);
                 TestStick(gamepad.ThumbSticks.Right, 1);
             }
             else
@@ -213,45 +212,45 @@ namespace RGSS_XNA
             }
         }
 
-        private static void TestStick(Vector2 state, int pos)
+        private static void TestStick(Vector2 thumbstick, int stick)
         {
-            if (float.IsNaN(state.X))
+            if (float.IsNaN(thumbstick.X))
             {
-                stick_states[pos] = StickState.Inactive;
+                stick_states[stick] = StickState.Inactive;
                 return;
             }
 
             // The larger axis decides the direction, so a diagonal push reads as one of four
             // directions. At equal magnitudes the vertical axis wins.
-            if (state.Length() > StickSensibility)
+            if (thumbstick.Length() > StickSensibility)
             {
-                if (Math.Abs(state.X) > Math.Abs(state.Y))
+                if (Math.Abs(thumbstick.X) > Math.Abs(thumbstick.Y))
                 {
-                    if (state.X > 0)
+                    if (thumbstick.X > 0)
                     {
-                        stick_states[pos] = StickState.Right;
+                        stick_states[stick] = StickState.Right;
                     }
                     else
                     {
-                        stick_states[pos] = StickState.Left;
+                        stick_states[stick] = StickState.Left;
                     }
                 }
                 else
                 {
                     // XNA thumbstick Y is positive when pushed up.
-                    if (state.Y > 0)
+                    if (thumbstick.Y > 0)
                     {
-                        stick_states[pos] = StickState.Up;
+                        stick_states[stick] = StickState.Up;
                     }
                     else
                     {
-                        stick_states[pos] = StickState.Down;
+                        stick_states[stick] = StickState.Down;
                     }
                 }
             }
             else
             {
-                stick_states[pos] = StickState.Resting;
+                stick_states[stick] = StickState.Resting;
             }
         }
 
@@ -294,9 +293,8 @@ namespace RGSS_XNA
         /// </summary>
         public static bool repeat(Command command)
         {
-            RList<object> dest = input_mapping[command];
-            bool sw = press(command);
-            if (sw)
+            bool pressed = press(command);
+            if (pressed)
             {
                 if (command_repeats.ContainsKey(command) && command_repeats[command] < repeat_timer)
                 {
@@ -305,14 +303,14 @@ namespace RGSS_XNA
                 }
                 command_repeats_press[command] = false;
             }
-            return sw;
+            return pressed;
         }
 
         public static bool trigger(Command command)
         {
-            RList<object> dest = input_mapping[command];
+            RList<object> bindings = input_mapping[command];
             bool result = false;
-            foreach (var button in dest)
+            foreach (var button in bindings)
             {
                 if (button is Buttons)
                     result = result || buttonClick((Buttons)button);
@@ -328,9 +326,9 @@ namespace RGSS_XNA
 
         public static bool press(Command command)
         {
-            RList<object> dest = input_mapping[command];
+            RList<object> bindings = input_mapping[command];
             bool result = false;
-            foreach (var button in dest)
+            foreach (var button in bindings)
             {
                 if (button.GetType() == typeof(Buttons))
                     result = result || buttonPress((Buttons)button);
@@ -404,15 +402,15 @@ namespace RGSS_XNA
 
                 // A command held past repeat_timer restarts its count at 1, which makes repeat()
                 // return true again on that frame.
-                foreach(var i in command_repeats_press.Keys)
+                foreach(var command in command_repeats_press.Keys)
                 {
-                    if(!command_repeats.ContainsKey(i) || command_repeats[i] >= repeat_timer)
+                    if(!command_repeats.ContainsKey(command) || command_repeats[command] >= repeat_timer)
                     {
-                        command_repeats[i] = 1;
+                        command_repeats[command] = 1;
                     }
                     else
                     {
-                        command_repeats[i]++;
+                        command_repeats[command]++;
                     }
                 }
                 command_repeats_press.Clear();
@@ -486,16 +484,16 @@ namespace RGSS_XNA
         /// <summary>
         /// Replaces every binding of the command, including gamepad and stick entries.
         /// </summary>
-        public static void change_control(Command command, RList<object> rList)
+        public static void change_control(Command command, RList<object> bindings)
         {
-            input_mapping[command] = rList;
+            input_mapping[command] = bindings;
         }
 
-        public static void change_keyboard(Command command, RList<object> rList)
+        public static void change_keyboard(Command command, RList<object> keyBindings)
         {
             // Keeps the existing Buttons and Sticks entries and replaces only the keyboard
-            // bindings with rList.
-            input_mapping[command] = input_mapping[command].Select((object c) => {return c is Buttons || c is Sticks; }).Concat(rList);
+            // bindings with keyBindings.
+            input_mapping[command] = input_mapping[command].Select((object c) => {return c is Buttons || c is Sticks; }).Concat(keyBindings);
         }
     }
 }

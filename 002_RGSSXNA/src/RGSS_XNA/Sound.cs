@@ -278,8 +278,8 @@ namespace RGSS_XNA
         {
             // Requesting the BGM that is already playing does not restart it; only pitch, volume
             // and the fade flag change.
-            bool nPlay = !((BGM_name == name) && (BGM_is_playing));
-            if (nPlay)
+            bool startNew = !((BGM_name == name) && (BGM_is_playing));
+            if (startNew)
             {
                 if (BGM != null && BGM.State == SoundState.Playing)
                 {
@@ -320,7 +320,7 @@ namespace RGSS_XNA
             }
             BGM.Pitch = ((float)pitch - 100F) / 100F;
             BGM.Volume = ((float)volume / 100F) * musicVolume;
-            if (nPlay)
+            if (startNew)
             {
 
                     // The fade start level is captured only when a track starts. A volume change
@@ -336,8 +336,8 @@ namespace RGSS_XNA
 
         public static void play_BGS(string name, int volume, int pitch)
         {
-            bool nPlay = !((BGS_name == name) && (BGS_is_playing));
-            if (nPlay)
+            bool startNew = !((BGS_name == name) && (BGS_is_playing));
+            if (startNew)
             {
                 if (BGS_is_playing)
                 {
@@ -375,7 +375,7 @@ namespace RGSS_XNA
             // Unlike BGM, the fade start level here is refreshed on every call, including for the
             // BGS already playing.
             BGSvolume = BGS.Volume;
-            if (nPlay)
+            if (startNew)
             {
                 BGS.Play();
                 BGS_name = name;
@@ -384,8 +384,8 @@ namespace RGSS_XNA
 
         public static void play_ME(string name, int volume, int pitch)
         {
-            bool nPlay = !((ME_name == name) && (ME_is_playing));
-            if (nPlay)
+            bool startNew = !((ME_name == name) && (ME_is_playing));
+            if (startNew)
             {
                 if (ME != null && ME.State == SoundState.Playing)
                 {
@@ -416,7 +416,7 @@ namespace RGSS_XNA
             ME.Pitch = ((float)pitch - 100F) / 100F;
             ME.Volume = ((float)volume / 100F) * soundVolume;
             MEvolume = ME.Volume;
-            if (nPlay)
+            if (startNew)
             {
                 ME.Play();
                 ME_name = name;

@@ -174,7 +174,7 @@ namespace RGSS_XNA
             Texture2D shadow_tex = new Texture2D(Graphics.Device, 1, 1);
             // The single texel is black with alpha 127, so each shaded quarter darkens by about
             // half.
-            shadow_tex.SetData(new Microsoft.Xna.Framework.Color[] { (Microsoft.Xna.Framework.Color)new RGSS_XNA.Color(0f, 0f, 0f, 127f) });
+            shadow_tex.SetData(new Microsoft.Xna.Framework.Color[] { new RGSS_XNA.Color(0f, 0f, 0f, 127f) });
             // PreserveContents keeps the drawn patterns after the render target is switched away.
             // Otherwise the atlas could be discarded.
             shadow_atlas = new RenderTarget2D(Graphics.Device, 128, 128, false, SurfaceFormat.Color, DepthFormat.None, 1, RenderTargetUsage.PreserveContents);
@@ -269,16 +269,16 @@ namespace RGSS_XNA
         {
             if (MaxiTiles == null)
             {
-                int j = 0;
-                // Worked example: a 50-tile-wide map on a 544-pixel screen gives j=17 and (17+3)/4
-                // = 5 blocks. The map needs 13 blocks, so one extra column (6) is added to cover a
-                // partially scrolled block at each edge.
-                j = Math.Min(map_data.sizex, Graphics.width / tileSize);
-                MTsizex = (j + sizeInTiles - 1) / sizeInTiles;
+                int visibleTiles = 0;
+                // Worked example: a 50-tile-wide map on a 544-pixel screen gives visibleTiles=17 and
+                // (17+3)/4 = 5 blocks. The map needs 13 blocks, so one extra column (6) is added to
+                // cover a partially scrolled block at each edge.
+                visibleTiles = Math.Min(map_data.sizex, Graphics.width / tileSize);
+                MTsizex = (visibleTiles + sizeInTiles - 1) / sizeInTiles;
                 if (MTsizex < (map_data.sizex + sizeInTiles - 1) / sizeInTiles)
                     MTsizex++;
-                j = Math.Min(map_data.sizey, Graphics.height / tileSize);
-                MTsizey = (j + sizeInTiles - 1) / sizeInTiles;
+                visibleTiles = Math.Min(map_data.sizey, Graphics.height / tileSize);
+                MTsizey = (visibleTiles + sizeInTiles - 1) / sizeInTiles;
                 if (MTsizey < (map_data.sizey + sizeInTiles - 1) / sizeInTiles)
                     MTsizey++;
                 MaxiTiles = new Tile[MTsizex, MTsizey, 2];
@@ -404,7 +404,7 @@ namespace RGSS_XNA
             Point offset = Point.Zero;
             Rectangle autotileSource = new Rectangle(0, 0, 32, 32);
             int flags = -1;
-            int d_index = 0;
+            int mapValue = 0;
             int layer = 100;
             int index = 0;
 
@@ -417,21 +417,21 @@ namespace RGSS_XNA
                     for (int k = 0; k < map_data.sizez; ++k)
                     {
 
-                        d_index = map_data.getValue(i, j, k);
+                        mapValue = map_data.getValue(i, j, k);
                         bool isTile5 = false;
                         // Layer 3 of the map table holds the shadow bit mask. It is read only for
                         // k == 1, so only that layer's tiles carry a shadow.
-                        int three = 0;
+                        int shadowMask = 0;
                         if (k == 1)
-                            three = map_data[i, j, 3];
-                        if (d_index == 0)
+                            shadowMask = map_data[i, j, 3];
+                        if (mapValue == 0)
                         {
                             // Empty tile
-                            if (three != 0)
+                            if (shadowMask != 0)
                             {
                                 // A cell with no tile but a shadow mask still gets a bitmap-less
                                 // Tile at layer 30. CreateMaxiTile draws the shadow alone for it.
-                                tiles[i, j, k] = new Tile(null, x, y, 30, autotileSource, Point.Zero, three, fake_viewport);
+                                tiles[i, j, k] = new Tile(null, x, y, 30, autotileSource, Point.Zero, shadowMask, fake_viewport);
                             }
                             continue;
                         }
@@ -440,17 +440,17 @@ namespace RGSS_XNA
                         offset = Point.Zero;
                         int[] indexes = new int[] { i, j, k };
                         flags = -1;
-                        layer = getLayer(k, d_index);
+                        layer = getLayer(k, mapValue);
                         index = 0;
                         // tileSize is a field. Resetting it here keeps the 32-pixel size that
                         // every branch and CreateMaxiTile depend on.
                         tileSize = 32;
                         autotileSource.Width = tileSize;
                         autotileSource.Height = tileSize;
-                        if (d_index >= firstTileB && d_index < lastTileB)
+                        if (mapValue >= firstTileB && mapValue < lastTileB)
                         {
                             tileSize = 32;
-                            index = d_index;
+                            index = mapValue;
                             // A sheet is 16 tiles wide and holds two 8-column halves. Ids 0..127
                             // fill the left half row by row. Ids 128..255 restart at row 0 in the
                             // right half. For example, 130 maps to column 10, row 0, which is
@@ -466,12 +466,12 @@ namespace RGSS_XNA
                                 autotileSource.X = ((index % 8) + 8) * tileSize;
                             }
 
-                            tiles[i, j, k] = new Tile((Texture2D)bitmaps[5], x, y, layer, autotileSource, offset, three, fake_viewport);
+                            tiles[i, j, k] = new Tile(bitmaps[5], x, y, layer, autotileSource, offset, shadowMask, fake_viewport);
                         }
-                        else if (d_index >= firstTileC && d_index < lastTileC)
+                        else if (mapValue >= firstTileC && mapValue < lastTileC)
                         {
                             tileSize = 32;
-                            index = d_index - firstTileC;
+                            index = mapValue - firstTileC;
                             if (index < 128)
                             {
                                 autotileSource.Y = (index / 8) * tileSize;
@@ -482,12 +482,12 @@ namespace RGSS_XNA
                                 autotileSource.Y = ((index / 8) - 16) * tileSize;
                                 autotileSource.X = ((index % 8) + 8) * tileSize;
                             }
-                            tiles[i, j, k] = new Tile((Texture2D)bitmaps[6], x, y, layer, autotileSource, offset, three, fake_viewport);
+                            tiles[i, j, k] = new Tile(bitmaps[6], x, y, layer, autotileSource, offset, shadowMask, fake_viewport);
                         }
-                        else if (d_index >= firstTileD && d_index < lastTileD)
+                        else if (mapValue >= firstTileD && mapValue < lastTileD)
                         {
                             tileSize = 32;
-                            index = d_index - firstTileD;
+                            index = mapValue - firstTileD;
                             if (index < 128)
                             {
                                 autotileSource.Y = (index / 8) * tileSize;
@@ -498,12 +498,12 @@ namespace RGSS_XNA
                                 autotileSource.Y = ((index / 8) - 16) * tileSize;
                                 autotileSource.X = ((index % 8) + 8) * tileSize;
                             }
-                            tiles[i, j, k] = new Tile((Texture2D)bitmaps[7], x, y, layer, autotileSource, offset, three, fake_viewport);
+                            tiles[i, j, k] = new Tile(bitmaps[7], x, y, layer, autotileSource, offset, shadowMask, fake_viewport);
                         }
-                        else if (d_index >= firstTileE && d_index < lastTileE)
+                        else if (mapValue >= firstTileE && mapValue < lastTileE)
                         {
                             tileSize = 32;
-                            index = d_index - firstTileE;
+                            index = mapValue - firstTileE;
                             if (index < 128)
                             {
                                 autotileSource.Y = (index / 8) * tileSize;
@@ -514,27 +514,27 @@ namespace RGSS_XNA
                                 autotileSource.Y = ((index / 8) - 16) * tileSize;
                                 autotileSource.X = ((index % 8) + 8) * tileSize;
                             }
-                            tiles[i, j, k] = new Tile((Texture2D)bitmaps[8], x, y, layer, autotileSource, offset, three, fake_viewport);
+                            tiles[i, j, k] = new Tile(bitmaps[8], x, y, layer, autotileSource, offset, shadowMask, fake_viewport);
                         }
-                        else if (d_index >= firstTileA5 && d_index < lastTileA5)
+                        else if (mapValue >= firstTileA5 && mapValue < lastTileA5)
                         {
-                            index = d_index - firstTileA5;
+                            index = mapValue - firstTileA5;
                             if (index >= 0 && index < 128)
                             {
                                 tileSize = 32;
                                 autotileSource.Y = (index / 8) * tileSize;
                                 autotileSource.X = (index % 8) * tileSize;
-                                tiles[i, j, k] = new Tile((Texture2D)bitmaps[4], x, y, layer, autotileSource, offset, three, fake_viewport);
+                                tiles[i, j, k] = new Tile(bitmaps[4], x, y, layer, autotileSource, offset, shadowMask, fake_viewport);
                             }
                         }
-                        else if (autoTileDic.ContainsKey(d_index))
+                        else if (autoTileDic.ContainsKey(mapValue))
                         {
-                            Tile t = autoTileDic[d_index];
-                            tiles[i, j, k] = new Tile((Texture2D)t.bitmap, x, y, layer, (Rectangle)t.src_rect, t.animation_off, three, true, fake_viewport);
+                            Tile t = autoTileDic[mapValue];
+                            tiles[i, j, k] = new Tile(t.bitmap, x, y, layer, t.src_rect, t.animation_off, shadowMask, true, fake_viewport);
                         }
-                        else if (d_index >= firstTileA1 && d_index < firstTileA2) // A1
+                        else if (mapValue >= firstTileA1 && mapValue < firstTileA2) // A1
                         {
-                            index = d_index - firstTileA1;
+                            index = mapValue - firstTileA1;
                             // index / 48 selects the autotile kind and index % 48 selects its edge
                             // variant.
                             flags = index % 48;
@@ -545,15 +545,15 @@ namespace RGSS_XNA
                                 // area alternates left/right and then steps down.
                                 autotileSource.X = (index / 48 / 4 % 2) * tileSize * 8;
                                 autotileSource.Y = (index / 48 / 4 / 2) * tileSize * 6;
-                                int flags2 = index / 48 % 4;
+                                int kindInArea = index / 48 % 4;
                                 autotileSource.Width = 2 * tileSize;
                                 autotileSource.Height = 3 * tileSize;
-                                // The top-left area of A1 has its own layout, picked by flags2.
+                                // The top-left area of A1 has its own layout, picked by kindInArea.
                                 // Cases 0 and 1 get a 64-pixel horizontal frame offset and so are
                                 // animated.
                                 if (autotileSource.X == 0 && autotileSource.Y == 0)
                                 {
-                                    switch (flags2)
+                                    switch (kindInArea)
                                     {
                                         case 0:
                                             autotileSource.Y = autotileSource.Y;
@@ -579,7 +579,7 @@ namespace RGSS_XNA
                                 }
                                 else
                                 {
-                                    switch (flags2)
+                                    switch (kindInArea)
                                     {
                                         case 0:
                                             offset = new Point(2 * tileSize, 0);
@@ -608,12 +608,12 @@ namespace RGSS_XNA
                                             break;
                                     }
                                 }
-                                drawAutotile((Texture2D)bitmaps[0], x, y, layer, autotileSource, flags, offset, three, indexes, d_index);
+                                drawAutotile(bitmaps[0], x, y, layer, autotileSource, flags, offset, shadowMask, indexes, mapValue);
                             }
                         }
-                        else if (isTileA2(d_index)) // A2
+                        else if (isTileA2(mapValue)) // A2
                         {
-                            index = d_index - firstTileA2;
+                            index = mapValue - firstTileA2;
                             flags = index % 48;
                             if (index >= 0 && index < firstTileA5)
                             {
@@ -628,14 +628,14 @@ namespace RGSS_XNA
                                 // isTile5 is always false here, so A2 always goes through
                                 // drawAutotile.
                                 if (isTile5)
-                                    drawAutotileTable((Texture2D)bitmaps[1], x, y, layer, autotileSource, flags, offset, three, indexes, d_index);
+                                    drawAutotileTable(bitmaps[1], x, y, layer, autotileSource, flags, offset, shadowMask, indexes, mapValue);
                                 else
-                                    drawAutotile((Texture2D)bitmaps[1], x, y, layer, autotileSource, flags, offset, three, indexes, d_index);
+                                    drawAutotile(bitmaps[1], x, y, layer, autotileSource, flags, offset, shadowMask, indexes, mapValue);
                             }
                         }
-                        else if (isTileA3(d_index)) // A3
+                        else if (isTileA3(mapValue)) // A3
                         {
-                            index = d_index - firstTileA3;
+                            index = mapValue - firstTileA3;
                             flags = index % 48;
                             if (index >= 0 && index < firstTileA5)
                             {
@@ -646,49 +646,49 @@ namespace RGSS_XNA
                                 autotileSource.X = (index / 48 % 8) * 2 * tileSize;
                                 autotileSource.Width = 2 * tileSize;
                                 autotileSource.Height = 2 * tileSize;
-                                drawAutotile((Texture2D)bitmaps[2], x, y, layer, autotileSource, flags, offset, three, indexes, d_index);
+                                drawAutotile(bitmaps[2], x, y, layer, autotileSource, flags, offset, shadowMask, indexes, mapValue);
                             }
                         }
-                        else if (isTileA4(d_index)) // A4
+                        else if (isTileA4(mapValue)) // A4
                         {
                             tileSize = 32;
                             autotileSource.Width = tileSize * 2;
                             // A4 is split into six bands of 384 ids (8 kinds × 48). The bands
                             // alternate between 3-tile-tall (96 px) and 2-tile-tall (64 px) rows,
                             // starting at sheet rows 0, 3, 5, 8, 10 and 13.
-                            if (d_index >= 7808)
+                            if (mapValue >= 7808)
                             {
-                                index = d_index - 7808;
+                                index = mapValue - 7808;
                                 autotileSource.Y = 13 * tileSize;
                                 autotileSource.Height = 64;
                             }
-                            else if (d_index >= 7424)
+                            else if (mapValue >= 7424)
                             {
-                                index = d_index - 7424;
+                                index = mapValue - 7424;
                                 autotileSource.Y = 10 * tileSize;
                                 autotileSource.Height = 96;
                             }
-                            else if (d_index >= 7040)
+                            else if (mapValue >= 7040)
                             {
-                                index = d_index - 7040;
+                                index = mapValue - 7040;
                                 autotileSource.Y = 8 * tileSize;
                                 autotileSource.Height = 64;
                             }
-                            else if (d_index >= 6656)
+                            else if (mapValue >= 6656)
                             {
-                                index = d_index - 6656;
+                                index = mapValue - 6656;
                                 autotileSource.Y = 5 * tileSize;
                                 autotileSource.Height = 96;
                             }
-                            else if (d_index >= 6272)
+                            else if (mapValue >= 6272)
                             {
-                                index = d_index - 6272;
+                                index = mapValue - 6272;
                                 autotileSource.Y = 3 * tileSize;
                                 autotileSource.Height = 64;
                             }
-                            else if (d_index >= 5888)
+                            else if (mapValue >= firstTileA4)
                             {
-                                index = d_index - 5888;
+                                index = mapValue - firstTileA4;
                                 autotileSource.Y = 0;
                                 autotileSource.Height = 96;
                             }
@@ -696,7 +696,7 @@ namespace RGSS_XNA
                             if (index >= 0 && index < firstTileA5)
                             {
                                 autotileSource.X = (index / 48) * 2 * tileSize;
-                                drawAutotile((Texture2D)bitmaps[3], x, y, layer, autotileSource, flags, offset, three, indexes, d_index);
+                                drawAutotile(bitmaps[3], x, y, layer, autotileSource, flags, offset, shadowMask, indexes, mapValue);
                             }
                         }
                     }
@@ -819,7 +819,7 @@ namespace RGSS_XNA
                                                 realDims.Height = Math.Min(Math.Max(bottom, dest.Bottom), size) - realDims.Y;
                                             }
                                             if (t.bitmap != null)
-                                                Graphics.SpriteBatch.Draw((Texture2D)t.bitmap, dest, (Rectangle)t.src_rect, RGSS_XNA.Color.White, 0, Vector2.Zero, SpriteEffects.None, t.depth);
+                                                Graphics.SpriteBatch.Draw(t.bitmap, dest, t.src_rect, RGSS_XNA.Color.White, 0, Vector2.Zero, SpriteEffects.None, t.depth);
                                             if (t.shadow > 0 && t.shadow <= 16)
                                             {
                                                 // Shadow mask n selects atlas cell (n%4, n/4). For

@@ -97,9 +97,9 @@ namespace RGSS_XNA
             this.disposed = true;
         }
 
-        public static implicit operator Rectangle(Viewport op1)
+        public static implicit operator Rectangle(Viewport viewport)
         {
-            return op1.xna_viewport;
+            return viewport.xna_viewport;
         }
 
 
@@ -234,20 +234,20 @@ namespace RGSS_XNA
                             // Halves every premultiplied channel, so the bush part is half as
                             // opaque as the sprite. Example: opacity 200 gives 100 on each
                             // channel.
-                            bush_c = (Microsoft.Xna.Framework.Color)new Color(c.ToVector4() / 2);
+                            bush_c = new Color(c.ToVector4() / 2);
                         }
                     }
 
                     if (sprite.bush_depth == 0)
                     {
-                        Graphics.SpriteBatch.Draw(sprite.bitmap, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2, sprite.src_rect, c, sprite.rotation,
+                        Graphics.SpriteBatch.Draw(sprite.bitmap, sprite.draw_pos * scale + top_left_v2, sprite.src_rect, c, sprite.rotation,
                            sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth);
                     }
                     else
                     {
                         // The full-height pass uses bush_c and a depth 0.005 lower, so the lower
                         // bush_depth rows keep the dimmed colour.
-                        Graphics.SpriteBatch.Draw(sprite.bitmap, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2,
+                        Graphics.SpriteBatch.Draw(sprite.bitmap, sprite.draw_pos * scale + top_left_v2,
                             sprite.src_rect, bush_c, sprite.rotation,
                             sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth - 0.005f);
                         // The body pass draws the source rect shortened by bush_depth, so only the
@@ -255,7 +255,7 @@ namespace RGSS_XNA
                         // just behind it. The height is restored right after because src_rect
                         // belongs to the sprite.
                         sprite.src_rect.height -= sprite.bush_depth;
-                        Graphics.SpriteBatch.Draw(sprite.bitmap, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2,
+                        Graphics.SpriteBatch.Draw(sprite.bitmap, sprite.draw_pos * scale + top_left_v2,
                             sprite.src_rect, c, sprite.rotation,
                             sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth);
                         sprite.src_rect.height += sprite.bush_depth;
@@ -271,12 +271,12 @@ namespace RGSS_XNA
                             sprite.tone.toColors(out plus, out minus);
 
                             Graphics.SpriteBatch.Begin(SpriteSortMode.Immediate, GraphicStates.blendAdd);
-                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2, sprite.src_rect,
+                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, sprite.draw_pos * scale + top_left_v2, sprite.src_rect,
                                 plus, sprite.rotation, sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth);
                             Graphics.SpriteBatch.End();
 
                             Graphics.SpriteBatch.Begin(SpriteSortMode.Immediate, GraphicStates.blendSubtract);
-                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2, sprite.src_rect,
+                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, sprite.draw_pos * scale + top_left_v2, sprite.src_rect,
                                 minus, sprite.rotation, sprite.oPos, sprite.zoom * scale, sprite.xna_effect, sprite_depth);
                             Graphics.SpriteBatch.End();
 
@@ -285,8 +285,8 @@ namespace RGSS_XNA
                         }
                         if (sprite.color.alpha != 0)
                         { // Draw color
-                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, (Microsoft.Xna.Framework.Vector2)sprite.draw_pos * scale + top_left_v2,
-                                sprite.src_rect, (Microsoft.Xna.Framework.Color)new Color((Vector4)sprite.color.xna_color.ToVector4()
+                            Graphics.SpriteBatch.Draw(sprite.bitmap.mask, sprite.draw_pos * scale + top_left_v2,
+                                sprite.src_rect, new Color(sprite.color.xna_color.ToVector4()
                             * (float)sprite.opacity / 255), sprite.rotation,
                    sprite.oPos, sprite.zoom * scale,
                    sprite.xna_effect, sprite_depth);
@@ -343,17 +343,17 @@ namespace RGSS_XNA
                     if (window.opacity > 0)
                     {
                         opacity = window.opacity;
-                        Microsoft.Xna.Framework.Color c2 = new Color(opacity, opacity, opacity, opacity);
-                        Graphics.SpriteBatch.Draw(window.backTex, (Microsoft.Xna.Framework.Vector2)window.pos * scale + top_left_v2, null, c, 0,
+                        Microsoft.Xna.Framework.Color opacity_c = new Color(opacity, opacity, opacity, opacity);
+                        Graphics.SpriteBatch.Draw(window.backTex, window.pos * scale + top_left_v2, null, c, 0,
                             Microsoft.Xna.Framework.Vector2.Zero, scale, SpriteEffects.None, 0f);
                     }
                     // draw contents
                     if (window.contents_opacity > 0)
                     {
                         opacity = (byte)window.contents_opacity;
-                        Microsoft.Xna.Framework.Color c2 = new Color(opacity, opacity, opacity, opacity);
-                        Graphics.SpriteBatch.Draw(window.contents, (Microsoft.Xna.Framework.Vector2)window.contents_pos * scale + top_left_v2,
-                            window.contents_source, c2, 0, Microsoft.Xna.Framework.Vector2.Zero, scale, SpriteEffects.None, 0f);
+                        Microsoft.Xna.Framework.Color opacity_c = new Color(opacity, opacity, opacity, opacity);
+                        Graphics.SpriteBatch.Draw(window.contents, window.contents_pos * scale + top_left_v2,
+                            window.contents_source, opacity_c, 0, Microsoft.Xna.Framework.Vector2.Zero, scale, SpriteEffects.None, 0f);
 
                         // draw arrows
                         if (window.is_open && window.arrows_visible)
@@ -364,17 +364,17 @@ namespace RGSS_XNA
                                 // Q (left)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + 4, window.pos.Y + window.height / 2 - 8) * scale +
-                                        top_left_v2, content_arrows[1], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+                                        top_left_v2, content_arrows[1], opacity_c, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                             if (window.contents_source.Top > 0)
                                 // P (up)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + window.width / 2 - 8, window.pos.Y + 4) * scale +
-                                        top_left_v2, content_arrows[3], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+                                        top_left_v2, content_arrows[3], opacity_c, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                             if (window.contents_source.Right < window.contents.width)
                                 // S (right)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + window.width - 12, window.pos.Y + window.height / 2 - 8) * scale +
-                                        top_left_v2, content_arrows[2], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+                                        top_left_v2, content_arrows[2], opacity_c, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                             if (window.pause)
                             {
                                 // draw "pause" arrow
@@ -388,13 +388,13 @@ namespace RGSS_XNA
                                 }
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + window.width / 2 - 8, window.pos.Y + window.height - 16) * scale +
-                                        top_left_v2, pause_arrows[pattern], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+                                        top_left_v2, pause_arrows[pattern], opacity_c, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                             }
                             else if (window.contents_source.Bottom < window.contents.height)
                                 // W (down)
                                 Graphics.SpriteBatch.Draw(Window.windowskin,
                                     new Vector2(window.pos.X + window.width / 2 - 8, window.pos.Y + window.height - 12) * scale +
-                                        top_left_v2, content_arrows[0], c2, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
+                                        top_left_v2, content_arrows[0], opacity_c, 0f, Vector2.Zero, scale, SpriteEffects.None, 0f);
                         }
 
                     }
@@ -537,26 +537,26 @@ namespace RGSS_XNA
         #endregion
 
         #region List<Window> emulating methods
-        public void Add(Window sprite)
+        public void Add(Window window)
         {
-            windows.Add(sprite);
+            windows.Add(window);
         }
 
-        public void Remove(Window sprite)
+        public void Remove(Window window)
         {
-            windows.Remove(sprite);
+            windows.Remove(window);
         }
 
         RList<Window> windows = new RList<Window>();
         #endregion
 
         #region List<Plane> emulating methods
-        public void Add(Plane sprite)
+        public void Add(Plane plane)
         {
-            this.plane = sprite;
+            this.plane = plane;
         }
 
-        public void Remove(Plane sprite)
+        public void Remove(Plane plane)
         {
             this.plane = null;
         }

@@ -245,9 +245,8 @@ namespace Spyleaks_Xna {
 
 		public bool object_ {
 			get{
-				bool r = false;
-				if (this.character_name == null)return r;
-				if (this.character_name.Length == 0)return r;
+				if (this.character_name == null)return false;
+				if (this.character_name.Length == 0)return false;
 				return (this.tile_id > 0 || this.character_name[0] == '!');
 			}
 		}
@@ -276,15 +275,15 @@ namespace Spyleaks_Xna {
 					if (!object_) {
 						y = y - 4;
 					};
-					int jump_count, ofs;
+					int frames_from_peak, ofs;
 					if (this.jump_count >= jump_peak) {
-						jump_count = this.jump_count - jump_peak;
+						frames_from_peak = this.jump_count - jump_peak;
 					}else{
-						jump_count = jump_peak - this.jump_count;
+						frames_from_peak = jump_peak - this.jump_count;
 					}
 					// Parabolic jump height. With jump_peak 10: at jump_count 20 or 0 the offset
 					// is 0, at 10 it is 50 pixels.
-					ofs = (this.jump_peak * jump_peak - jump_count * jump_count) / 2;
+					ofs = (this.jump_peak * jump_peak - frames_from_peak * frames_from_peak) / 2;
 					return (y - ofs);
 				}
 			}
@@ -425,13 +424,13 @@ namespace Spyleaks_Xna {
 			// Bush depth only applies to walking sprites on the same level as characters and not
 			// in the middle of a jump.
 			if (!object_ && this.priority_type == 1 && jump_count <= 0) {
-				bool flag;
-				flag = (Globals.game_map.bush(x, y));
+				bool in_bush;
+				in_bush = (Globals.game_map.bush(x, y));
 				// Entering a bush tile sets the depth only once the move finishes; leaving clears
 				// it at once.
-				if(flag && !moving){
+				if(in_bush && !moving){
 					bush_depth = 8;
-				}else if(!flag){
+				}else if(!in_bush){
 					bush_depth = 0;
 				}
 			}else{
@@ -854,19 +853,19 @@ namespace Spyleaks_Xna {
 		}
 
 		public void turn_down() {
-			set_direction((int)Game_Direction.Down);
+			set_direction(Game_Direction.Down);
 		}
 		   
 		public void turn_left() {
-			set_direction((int)Game_Direction.Left);
+			set_direction(Game_Direction.Left);
 		}
 		   
 		public void turn_right() {
-			set_direction((int)Game_Direction.Right);
+			set_direction(Game_Direction.Right);
 		}
 		   
 		public void turn_up() {
-			set_direction((int)Game_Direction.Up);
+			set_direction(Game_Direction.Up);
 		}
 
 		public void turn_right_90() {

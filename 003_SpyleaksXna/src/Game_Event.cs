@@ -425,19 +425,19 @@ namespace Spyleaks_Xna
         {
             switch (get_best_dir())
             {
-                case 2:
+                case Direction.Down:
                     move_down(false);
                     route_not_found = 0;
                     break;
-                case 4:
+                case Direction.Left:
                     move_left(false);
                     route_not_found = 0;
                     break;
-                case 6:
+                case Direction.Right:
                     move_right(false);
                     route_not_found = 0;
                     break;
-                case 8:
+                case Direction.Up:
                     move_up(false);
                     route_not_found = 0;
                     break;
@@ -576,7 +576,7 @@ namespace Spyleaks_Xna
             // Now trace back toward the player along decreasing step values.
             int current_x = last_node.x;
             int current_y = last_node.y;
-            int value_compare2 = 0;
+            int lowest_value = 0;
             int next_direction = 0;
 
             // Walks back down the step values toward the player, taking the lowest neighbour each
@@ -584,39 +584,39 @@ namespace Spyleaks_Xna
             for (int r = 0; r < last_node.value + 1000; r++)
             {
 
-                if (current_x + 1 < map_width && steps[current_x + 1, current_y] < value_compare2)
+                if (current_x + 1 < map_width && steps[current_x + 1, current_y] < lowest_value)
                 {
-                    value_compare2 = steps[current_x + 1, current_y];
-                    next_direction = 6;
+                    lowest_value = steps[current_x + 1, current_y];
+                    next_direction = Direction.Right;
                 }
-                if (current_x - 1 >= 0 && steps[current_x - 1, current_y] < value_compare2)
+                if (current_x - 1 >= 0 && steps[current_x - 1, current_y] < lowest_value)
                 {
-                    value_compare2 = steps[current_x - 1, current_y];
-                    next_direction = 4;
+                    lowest_value = steps[current_x - 1, current_y];
+                    next_direction = Direction.Left;
                 }
-                if (current_y + 1 < map_height && steps[current_x, current_y + 1] < value_compare2)
+                if (current_y + 1 < map_height && steps[current_x, current_y + 1] < lowest_value)
                 {
-                    value_compare2 = steps[current_x, current_y + 1];
-                    next_direction = 2;
+                    lowest_value = steps[current_x, current_y + 1];
+                    next_direction = Direction.Down;
                 }
-                if (current_y - 1 >= 0 && steps[current_x, current_y - 1] < value_compare2)
+                if (current_y - 1 >= 0 && steps[current_x, current_y - 1] < lowest_value)
                 {
-                    value_compare2 = steps[current_x, current_y - 1];
-                    next_direction = 8;
+                    lowest_value = steps[current_x, current_y - 1];
+                    next_direction = Direction.Up;
                 }
                 new_route.push(next_direction);
                 switch (next_direction)
                 {
-                    case 2:
+                    case Direction.Down:
                         current_y++;
                         break;
-                    case 4:
+                    case Direction.Left:
                         current_x--;
                         break;
-                    case 6:
+                    case Direction.Right:
                         current_x++;
                         break;
-                    case 8:
+                    case Direction.Up:
                         current_y--;
                         break;
                 }

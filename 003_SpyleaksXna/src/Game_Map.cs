@@ -174,10 +174,10 @@ namespace Spyleaks_Xna
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        int num = this.map.data[i, j, k];
-                        if (num > 255 && num < 512)
+                        int tile_id = this.map.data[i, j, k];
+                        if (tile_id > 255 && tile_id < 512)
                         {
-                            this.map.events[this.next_id] = (RPG.Event)Globals.data_templates.events[num - 256].Clone();
+                            this.map.events[this.next_id] = (RPG.Event)Globals.data_templates.events[tile_id - 256].Clone();
                             this.map.events[this.next_id].id = this.next_id;
                             this.map.events[this.next_id].x = i;
                             this.map.events[this.next_id].y = j;
@@ -192,9 +192,9 @@ namespace Spyleaks_Xna
             // Runs after template events are added, so they are included.
             this.map.OptimizeCommonEvents(Globals.data_common_events);
             this.events = new RDictionary<int, Game_Event>();
-            foreach (int num2 in this.map.events.Keys)
+            foreach (int event_id in this.map.events.Keys)
             {
-                this.events.Add(num2, new Game_Event(this.map_id, this.map.events[num2]));
+                this.events.Add(event_id, new Game_Event(this.map_id, this.map.events[event_id]));
             }
         }
 
@@ -229,12 +229,12 @@ namespace Spyleaks_Xna
         {
             // Wrapping uses at least the screen width in tiles, so maps narrower than the view
             // still give a positive modulus.
-            int num = System.Math.Max(this.map.width, Globals.x_res / 32);
+            int wrap_width = System.Math.Max(this.map.width, Globals.x_res / 32);
             if (Globals.game_switches[35])
             {
                 // Adding one full width before the modulo keeps the result non-negative for an x
                 // of down to minus one width.
-                this.display_x = (x + num * 256) % (num * 256);
+                this.display_x = (x + wrap_width * 256) % (wrap_width * 256);
             }
             else
             {
@@ -265,14 +265,14 @@ namespace Spyleaks_Xna
             {
                 return 0;
             }
-            int num = bitmap.width - Globals.x_res;
-            int num2 = this.map.width * 32 - Globals.x_res;
-            if (num > 0 && num2 > 0)
+            int bitmap_extra_width = bitmap.width - Globals.x_res;
+            int map_extra_width = this.map.width * 32 - Globals.x_res;
+            if (bitmap_extra_width > 0 && map_extra_width > 0)
             {
                 // Multiplying before dividing keeps integer precision. For example, parallax_x
                 // 2560, a bitmap 320 pixels wider than the screen and a map 640 pixels wider gives
                 // 2560 * 320 / 640 / 8 = 160.
-                return this.parallax_x * num / num2 / 8;
+                return this.parallax_x * bitmap_extra_width / map_extra_width / 8;
             }
             return 0;
         }
@@ -291,11 +291,11 @@ namespace Spyleaks_Xna
             {
                 return 0;
             }
-            int num = bitmap.height - Globals.y_res;
-            int num2 = this.map.height * 32 - Globals.y_res;
-            if (num > 0 && num2 > 0)
+            int bitmap_extra_height = bitmap.height - Globals.y_res;
+            int map_extra_height = this.map.height * 32 - Globals.y_res;
+            if (bitmap_extra_height > 0 && map_extra_height > 0)
             {
-                return this.parallax_y * num / num2 / 8;
+                return this.parallax_y * bitmap_extra_height / map_extra_height / 8;
             }
             return 0;
         }
@@ -324,12 +324,12 @@ namespace Spyleaks_Xna
 
         public int x_with_direction(int x, int direction)
         {
-            return x + ((direction == 6) ? 1 : ((direction == 4) ? -1 : 0));
+            return x + ((direction == Direction.Right) ? 1 : ((direction == Direction.Left) ? -1 : 0));
         }
 
         public int y_with_direction(int y, int direction)
         {
-            return y + ((direction == 8) ? -1 : ((direction != 2) ? 0 : 1));
+            return y + ((direction == Direction.Up) ? -1 : ((direction != Direction.Down) ? 0 : 1));
         }
 
         /// <summary>
@@ -338,15 +338,15 @@ namespace Spyleaks_Xna
         /// </summary>
         public RList<Game_Event> events_xy(int x, int y)
         {
-            RList<Game_Event> rlist = new RList<Game_Event>();
-            foreach (Game_Event game_Event in Globals.game_map.events.Values)
+            RList<Game_Event> found_events = new RList<Game_Event>();
+            foreach (Game_Event ev in Globals.game_map.events.Values)
             {
-                if (game_Event.pos(x, y))
+                if (ev.pos(x, y))
                 {
-                    rlist.push(game_Event);
+                    found_events.push(ev);
                 }
             }
-            return rlist;
+            return found_events;
         }
 
         public void autoplay()
@@ -390,9 +390,9 @@ namespace Spyleaks_Xna
                     this.parallax_x -= distance;
                     return;
                 }
-                int num = this.display_x;
+                int last_x = this.display_x;
                 this.display_x = System.Math.Max(this.display_x - distance, 0);
-                this.parallax_x += this.display_x - num;
+                this.parallax_x += this.display_x - last_x;
             }
         }
 
@@ -407,11 +407,11 @@ namespace Spyleaks_Xna
                     this.parallax_x += distance;
                     return;
                 }
-                int num = this.display_x;
+                int last_x = this.display_x;
                 // Clamps to a 20 tile view (640 pixels), and to the left edge on a narrower map.
                 // Parallax moves only by the amount actually scrolled, so it stops at the edges.
                 this.display_x = System.Math.Max(System.Math.Min(this.display_x + distance, (this.width - 20) * 256), 0);
-                this.parallax_x += this.display_x - num;
+                this.parallax_x += this.display_x - last_x;
             }
         }
 
@@ -441,14 +441,14 @@ namespace Spyleaks_Xna
             {
                 if (current.tile_id != 0 && current.priority_type <= 0 && !current.through)
                 {
-                    int num = this.passages.data[current.tile_id];
-                    if ((num & 16) != 16)
+                    int passage = this.passages.data[current.tile_id];
+                    if ((passage & 16) != 16)
                     {
-                        if ((num & flag) == 0)
+                        if ((passage & flag) == 0)
                         {
                             return true;
                         }
-                        if ((num & flag) == flag)
+                        if ((passage & flag) == flag)
                         {
                             return false;
                         }
@@ -457,19 +457,19 @@ namespace Spyleaks_Xna
             }
             for (int i = 2; i >= 0; i--)
             {
-                int? num2 = new int?(this.map.getValue(x, y, i));
-                if (!num2.HasValue)
+                int? tile_id = this.map.getValue(x, y, i);
+                if (!tile_id.HasValue)
                 {
                     return false;
                 }
-                int num4 = this.passages.data[num2.Value];
-                if ((num4 & 16) != 16)
+                int passage = this.passages.data[tile_id.Value];
+                if ((passage & 16) != 16)
                 {
-                    if ((num4 & flag) == 0)
+                    if ((passage & flag) == 0)
                     {
                         return true;
                     }
-                    if ((num4 & flag) == flag)
+                    if ((passage & flag) == flag)
                     {
                         return false;
                     }
@@ -498,23 +498,23 @@ namespace Spyleaks_Xna
             }
             for (int i = 2; i >= 0; i--)
             {
-                int? num = new int?(this.map.getValue(x, y, i));
-                if (!num.HasValue)
+                int? tile_id = this.map.getValue(x, y, i);
+                if (!tile_id.HasValue)
                 {
                     return false;
                 }
-                if (num.Value > 767 && num.Value < 1024)
+                if (tile_id.Value > 767 && tile_id.Value < 1024)
                 {
-                    num = num.Value - 256;
+                    tile_id = tile_id.Value - 256;
                 }
-                int num4 = this.passages[num.Value];
-                if ((num4 & 16) != 16)
+                int passage = this.passages[tile_id.Value];
+                if ((passage & 16) != 16)
                 {
-                    if ((num4 & flag) == 0)
+                    if ((passage & flag) == 0)
                     {
                         return true;
                     }
-                    if ((num4 & flag) == flag)
+                    if ((passage & flag) == flag)
                     {
                         return false;
                     }
@@ -566,7 +566,7 @@ namespace Spyleaks_Xna
                 // Each frame moves 2^speed units. Speed 4 moves 16 units per frame, so one tile
                 // takes 16 frames. Only the left and right directions move the view, but
                 // scroll_rest still counts down for every direction.
-                int distance = (int)System.Math.Pow(2.0, (double)this.scroll_speed);
+                int distance = (int)System.Math.Pow(2.0, this.scroll_speed);
                 switch (this.scroll_direction)
                 {
                     case 4:
@@ -587,9 +587,9 @@ namespace Spyleaks_Xna
         /// </summary>
         public void update_events()
         {
-            foreach (Game_Event game_Event in this.events.Values)
+            foreach (Game_Event ev in this.events.Values)
             {
-                game_Event.update();
+                ev.update();
             }
             if (this.events_to_add.Count > 0)
             {
@@ -601,9 +601,9 @@ namespace Spyleaks_Xna
             }
             if (this.events_to_remove.Count > 0)
             {
-                foreach (int key2 in this.events_to_remove)
+                foreach (int key in this.events_to_remove)
                 {
-                    this.events.Remove(key2);
+                    this.events.Remove(key);
                 }
                 this.events_to_remove.Clear();
             }
@@ -628,9 +628,9 @@ namespace Spyleaks_Xna
 
         public void restore_event_position()
         {
-            foreach (Game_Event game_Event in this.events.Values)
+            foreach (Game_Event ev in this.events.Values)
             {
-                game_Event.restore_position();
+                ev.restore_position();
             }
         }
 
@@ -656,12 +656,12 @@ namespace Spyleaks_Xna
             this.map.events[this.next_id].id = this.next_id;
             this.map.events[this.next_id].x = x;
             this.map.events[this.next_id].y = y;
-            Game_Event game_Event = new Game_Event(this.map_id, this.map.events[this.next_id]);
-            this.events_to_add[this.next_id] = game_Event;
+            Game_Event new_game_event = new Game_Event(this.map_id, this.map.events[this.next_id]);
+            this.events_to_add[this.next_id] = new_game_event;
             this.events_to_add[this.next_id].moveto(x, y);
             Globals.chars_to_add.push(this.events_to_add[this.next_id]);
             this.next_id++;
-            return game_Event;
+            return new_game_event;
         }
 
         internal void stop_scroll()

@@ -39,9 +39,9 @@ namespace Spyleaks_Xna
             {
                 // The party is flagged for refresh only when the clamped MP actually changes.
                 // Assigning the same value does nothing.
-                int mp = this._mp;
+                int last_mp = this._mp;
                 this._mp = Math.Max(Math.Min(value, this.maxmp), 0);
-                if (mp != this._mp)
+                if (last_mp != this._mp)
                 {
                     Globals.game_party.need_refresh = true;
                 }
@@ -56,9 +56,9 @@ namespace Spyleaks_Xna
             set
             {
                 // The party is flagged for refresh only when the clamped HP actually changes.
-                int hp = this._hp;
+                int last_hp = this._hp;
                 this._hp = Math.Max(Math.Min(value, this.maxhp), 0);
-                if (hp != this._hp)
+                if (last_hp != this._hp)
                 {
                     Globals.game_party.need_refresh = true;
                 }

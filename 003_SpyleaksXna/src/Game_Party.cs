@@ -35,9 +35,9 @@ namespace Spyleaks_Xna {
         }
         internal override RList<Game_Battler> members {
             get {
-                var _ = new RList<Game_Battler>();
-                foreach (var i in actors) _.Add(Globals.game_actors[i]);
-                return _;
+                var members = new RList<Game_Battler>();
+                foreach (var i in actors) members.Add(Globals.game_actors[i]);
+                return members;
             }
         }
         /// <summary>

@@ -253,7 +253,7 @@ namespace Spyleaks_Xna
                 {
                     int d = weather_duration;
                     weather_max =
-                    (weather_max * (d - 1) + weather_max_target) / (double)d;
+                    (weather_max * (d - 1) + weather_max_target) / d;
                     weather_duration -= 1;
                     if (weather_duration == 0)
                         weather_type = weather_type_target;

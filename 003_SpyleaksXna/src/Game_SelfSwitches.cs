@@ -56,28 +56,28 @@ namespace Spyleaks_Xna
         {
             // Keys are copied to an array first so entries can be removed inside the loop without
             // enumerating the live key collection.
-            SelfSwitchKey[] arr = new SelfSwitchKey[_data.Keys.Count];
-            (_data.Keys).CopyTo(arr, 0);
-            foreach (SelfSwitchKey sk in arr)
+            SelfSwitchKey[] keys = new SelfSwitchKey[_data.Keys.Count];
+            (_data.Keys).CopyTo(keys, 0);
+            foreach (SelfSwitchKey key in keys)
             {
                 // Switches that are off are dropped, so only true entries remain after cleanup.
-                if (!_data[sk])
+                if (!_data[key])
                 {
-                    _data.Remove(sk);
+                    _data.Remove(key);
                 }
             }
         }
 
         public void reset_map(int map_id)
         {
-            SelfSwitchKey[] arr = new SelfSwitchKey[_data.Keys.Count];
-            (_data.Keys).CopyTo(arr, 0);
-            for (int i =0; i<arr.Length;i++)
+            SelfSwitchKey[] keys = new SelfSwitchKey[_data.Keys.Count];
+            (_data.Keys).CopyTo(keys, 0);
+            for (int i =0; i<keys.Length;i++)
             {
                 // Every letter of every event on the map is removed, whatever its value.
-                if(arr[i].mapId == map_id)
+                if(keys[i].mapId == map_id)
                 {
-                    _data.Remove(arr[i]);
+                    _data.Remove(keys[i]);
                 }
             }
         }

@@ -11,16 +11,16 @@ namespace Spyleaks_Xna {
         public virtual void initialize() { }
         internal virtual RList<Game_Battler> existing_members {
             get {
-                var new_ = new RList<Game_Battler>();
-                foreach (Game_Battler i in members) if (i.exist)	new_.Add(i);
-                return new_;
+                var existing = new RList<Game_Battler>();
+                foreach (Game_Battler battler in members) if (battler.exist)	existing.Add(battler);
+                return existing;
             }
         }
         internal RList<Game_Battler> dead_members {
             get {
-                var new_ = new RList<Game_Battler>();
-                foreach (Game_Battler i in members) if (i.dead)		new_.Add(i);
-                return new_;
+                var dead = new RList<Game_Battler>();
+                foreach (Game_Battler battler in members) if (battler.dead)		dead.Add(battler);
+                return dead;
             }
         }
     }

@@ -73,9 +73,9 @@ namespace Spyleaks_Xna
         {
             if (keys != null)
             {
-                int k = (int)keys;
+                int key_code = (int)keys;
                 Keys value = Keys.Enter;
-                switch (k)
+                switch (key_code)
                 {
                     // Generic modifier codes are stored as their left-side key so the binding
                     // names a concrete key.

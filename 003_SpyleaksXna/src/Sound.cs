@@ -9,22 +9,22 @@ namespace Spyleaks_Xna
     {
         public static void play_cursor()
         {
-             ((RPG.AudioFile)Globals.data_system.sounds[0]).play();
+             Globals.data_system.sounds[0].play();
         }
 
         public static void play_decision()
         {
-            ((RPG.AudioFile)Globals.data_system.sounds[1]).play();
+            Globals.data_system.sounds[1].play();
         }
 
         public static void play_cancel()
         {
-            ((RPG.AudioFile)Globals.data_system.sounds[2]).play();
+            Globals.data_system.sounds[2].play();
         }
 
         public static void play_buzzer()
         {
-            ((RPG.AudioFile)Globals.data_system.sounds[3]).play();
+            Globals.data_system.sounds[3].play();
         }
     }
 }

@@ -207,9 +207,9 @@ namespace Spyleaks_Xna
              }
              if (this.animation_sprites != null)
              {
-                 foreach (Sprite current in this.animation_sprites)
+                 foreach (Sprite sprite in this.animation_sprites)
                  {
-                     current.dispose();
+                     sprite.dispose();
                  }
                  this.animation_sprites = null;
                  this.animation = null;
@@ -226,13 +226,13 @@ namespace Spyleaks_Xna
              {
                  // Turns the remaining duration into a frame index. For example, with frame_max 10
                  // and duration 40, (43)/4 is 10, giving frame 0.
-                 int num = this.animation.frame_max - (this.animation_duration + 3) / 4;
-                 this.animation_set_sprites(this.animation.frames[num]);
-                 foreach (RPG.Timing current in this.animation.timings)
+                 int frame_index = this.animation.frame_max - (this.animation_duration + 3) / 4;
+                 this.animation_set_sprites(this.animation.frames[frame_index]);
+                 foreach (RPG.Timing timing in this.animation.timings)
                  {
-                     if (current.frame == num)
+                     if (timing.frame == frame_index)
                      {
-                         this.animation_process_timing(current);
+                         this.animation_process_timing(timing);
                      }
                  }
                  return;
@@ -254,15 +254,15 @@ namespace Spyleaks_Xna
                      Sprite sprite = this.animation_sprites[i];
                      if (sprite != null)
                      {
-                         int num = (int)cell_data.getValue(i, 0, 0);
+                         int pattern = cell_data.getValue(i, 0, 0);
                          // A cell pattern of -1 means the cell is not used in this frame.
-                         if (num == -1)
+                         if (pattern == -1)
                          {
                              sprite.visible = false;
                          }
                          else
                          {
-                             if (num < 100)
+                             if (pattern < 100)
                              {
                                  sprite.bitmap = this.animation_bitmap1;
                              }
@@ -274,7 +274,7 @@ namespace Spyleaks_Xna
                              // Patterns 0-99 come from the first sheet and 100 and above from the
                              // second, laid out as 5 columns of 192-pixel cells. For example, 107
                              // gives the second sheet at (384, 192).
-                             sprite.src_rect = new Rect(num % 5 * 192, num % 100 / 5 * 192, 192, 192);
+                             sprite.src_rect = new Rect(pattern % 5 * 192, pattern % 100 / 5 * 192, 192, 192);
                              if (this.animation_mirror)
                              {
                                  // When mirrored, the X offset and angle are flipped and the
@@ -288,7 +288,7 @@ namespace Spyleaks_Xna
                              {
                                  sprite.x = this.animation_ox + cell_data.getValue(i, 1, 0);
                                  sprite.y = this.animation_oy + cell_data.getValue(i, 2, 0);
-                                 sprite.angle = (int)cell_data.getValue(i, 4, 0);
+                                 sprite.angle = cell_data.getValue(i, 4, 0);
                                  sprite.mirror = (cell_data.getValue(i, 5, 0) == 1);
                              }
                              // Cells draw 300 above the sprite, in cell order.
@@ -300,7 +300,7 @@ namespace Spyleaks_Xna
                              // Zoom is stored as a percentage; 100 means original size.
                              sprite.zoom_x = (float)(cell_data[i, 3] / 100.0);
                              sprite.zoom_y = (float)(cell_data[i, 3] / 100.0);
-                             sprite.opacity = (int)(byte)cell_data[i, 6];
+                             sprite.opacity = (byte)cell_data[i, 6];
                              sprite.blend_type = cell_data[i, 7];
                          }
                      }

@@ -49,9 +49,9 @@ namespace Spyleaks_Xna
             x = character.screen_x;
             y = character.screen_y;
             z = character.screen_z;
-            zoom_y = (float)character.zoom_y;
+            zoom_y = character.zoom_y;
             // The byte cast keeps the low 8 bits, so 300 becomes 44.
-            opacity = (int)(byte)character.opacity;
+            opacity = (byte)character.opacity;
             blend_type = character.blend_type;
             bush_depth = character.bush_depth;
             update_balloon();

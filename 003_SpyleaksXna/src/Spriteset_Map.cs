@@ -297,7 +297,7 @@ namespace Spyleaks_Xna
             this.viewport1.ox = (int)Globals.game_map.screen.shake;
             this.viewport2.color = Globals.game_map.screen.flash_color;
             // Brightness 255 makes the overlay fully clear and 0 fully black.
-            this.viewport3.color.set(0, 0, 0, (byte)(255 - Globals.game_map.screen.brightness));
+            this.viewport3.color.set(0, 0, 0, 255 - Globals.game_map.screen.brightness);
             this.viewport1.update();
             this.viewport2.update();
             this.viewport3.update();

@@ -90,10 +90,10 @@ namespace Spyleaks_Xna
             // order.
             foreach (int i in Globals.game_shootemap.events.Keys)
             {
-                Sprite_Character c = new Sprite_Character(viewport1, (Game_Character)Globals.game_shootemap.events[i]);
+                Sprite_Character c = new Sprite_Character(viewport1, Globals.game_shootemap.events[i]);
                 character_sprites.push(c);
             }
-            Sprite_Character p = new Sprite_Character(viewport1, (Game_Character)Globals.game_player);
+            Sprite_Character p = new Sprite_Character(viewport1, Globals.game_player);
             character_sprites.push(p);
         }
 
@@ -286,7 +286,7 @@ namespace Spyleaks_Xna
             viewport1.ox = (int)Globals.game_shootemap.screen.shake;
             // The overlay alpha is 255 minus the brightness: brightness 255 shows no overlay, and
             // brightness 0 gives solid black.
-            viewport3.color.set(0.0f, 0.0f, 0.0f, (float)(255 - Globals.game_shootemap.screen.brightness));
+            viewport3.color.set(0.0f, 0.0f, 0.0f, 255 - Globals.game_shootemap.screen.brightness);
             viewport1.update();
             viewport3.update();
         }

@@ -12,10 +12,10 @@ namespace Spyleaks_Xna
 			// Overwrites the saved value with level_index even if it is lower than before. The
 			// file holds a single Int32.
 			Globals.max_level_index = level_index;
-			FileStream op = File.Open("Save.rvdata",FileMode.Create,FileAccess.Write);
-			BinaryWriter bw = new BinaryWriter(op);
+			FileStream stream = File.Open("Save.rvdata",FileMode.Create,FileAccess.Write);
+			BinaryWriter bw = new BinaryWriter(stream);
 			bw.Write(Globals.max_level_index);
-			op.Close();
+			stream.Close();
 		}
         internal static bool continue_enabled()
         {
@@ -27,9 +27,9 @@ namespace Spyleaks_Xna
         /// </summary>
         internal static int try_load()
         {
-            using (FileStream op = File.Open("Save.rvdata", FileMode.Open, FileAccess.Read))
+            using (FileStream stream = File.Open("Save.rvdata", FileMode.Open, FileAccess.Read))
             {
-                BinaryReader br = new BinaryReader(op);
+                BinaryReader br = new BinaryReader(stream);
                 return br.ReadInt32 ();
             }
         }
@@ -39,8 +39,8 @@ namespace Spyleaks_Xna
         /// </summary>
         public static void try_save_options()
         {
-            FileStream op = File.Open("Options.rvdata", FileMode.Create, FileAccess.Write);
-            BinaryWriter bw = new BinaryWriter(op);
+            FileStream stream = File.Open("Options.rvdata", FileMode.Create, FileAccess.Write);
+            BinaryWriter bw = new BinaryWriter(stream);
             bw.Write(RunParams.fullscreen);
             bw.Write(RunParams.Controls.Count);
             foreach (var item in RunParams.Controls)
@@ -55,7 +55,7 @@ namespace Spyleaks_Xna
                 bw.Write((int)item.Value);
             }
             bw.Close();
-            op.Close();
+            stream.Close();
         }
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace Spyleaks_Xna
         internal static void try_load_options()
         {
             // The file is closed even when a read throws partway.
-            using (FileStream op = File.Open("Options.rvdata", FileMode.Open, FileAccess.Read))
+            using (FileStream stream = File.Open("Options.rvdata", FileMode.Open, FileAccess.Read))
             {
-                BinaryReader br = new BinaryReader(op);
+                BinaryReader br = new BinaryReader(stream);
                 RunParams.fullscreen = br.ReadBoolean();
                 int count = br.ReadInt32();
                 for (int i = 0; i < count; i++)

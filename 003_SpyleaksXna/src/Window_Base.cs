@@ -218,13 +218,13 @@ namespace Spyleaks_Xna
         {
             // maxhp is not guarded here, unlike maxmp in the MP gauge, so a max of 0 throws. With
             // width 96, hp 30 and maxhp 120, the fill is 24 pixels.
-            int num = width*actor.hp/actor.maxhp;
-            Color color = this.hp_gauge_color1;
-            Color color2 = this.hp_gauge_color2;
+            int fill_width = width*actor.hp/actor.maxhp;
+            Color gauge_color1 = this.hp_gauge_color1;
+            Color gauge_color2 = this.hp_gauge_color2;
             // The 6-pixel bar sits 8 pixels above the bottom of the line. The background is drawn
             // first and the gradient painted over it.
             this.contents.fill_rect(x, y + this.WLH - 8, width, 6, this.gauge_back_color);
-            this.contents.gradient_fill_rect(x, y + this.WLH - 8, num, 6, color, color2);
+            this.contents.gradient_fill_rect(x, y + this.WLH - 8, fill_width, 6, gauge_color1, gauge_color2);
         }
 
         public void draw_actor_mp_gauge(Game_Actor actor, int x, int y)
@@ -235,11 +235,11 @@ namespace Spyleaks_Xna
         public void draw_actor_mp_gauge(Game_Actor actor, int x, int y, int width)
         {
             // Math.Max keeps actors with 0 max MP from dividing by zero; their gauge stays empty.
-            int num = width*actor.mp/Math.Max(actor.maxmp, 1);
-            Color color = this.mp_gauge_color1;
-            Color color2 = this.mp_gauge_color2;
+            int fill_width = width*actor.mp/Math.Max(actor.maxmp, 1);
+            Color gauge_color1 = this.mp_gauge_color1;
+            Color gauge_color2 = this.mp_gauge_color2;
             this.contents.fill_rect(x, y + this.WLH - 8, width, 6, this.gauge_back_color);
-            this.contents.gradient_fill_rect(x, y + this.WLH - 8, num, 6, color, color2);
+            this.contents.gradient_fill_rect(x, y + this.WLH - 8, fill_width, 6, gauge_color1, gauge_color2);
         }
 
         /// <summary>

@@ -123,7 +123,7 @@ namespace Spyleaks_Xna
             this.back_sprite.visible = (this.background == 1);
             this.back_sprite.y = this.y - 16;
             // The back sprite fades together with the window's openness.
-            this.back_sprite.opacity =  (int)((byte)(this.openness));
+            this.back_sprite.opacity =  this.openness;
             this.back_sprite.update();
         }
 
@@ -226,30 +226,30 @@ namespace Spyleaks_Xna
             {
                 // Strips the three-character prefix and the closing bracket to get the number. For
                 // example, "\V[12]" gives 12.
-                int num = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
-                return Globals.game_variables.data[num].ToString();
+                int variable_id = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
+                return Globals.game_variables.data[variable_id].ToString();
             });
             regEx = new Regex(@"\\N\[([0-9]+)\]");
             result = regEx.Replace(result, delegate(Match m)
             {
-                int num2 = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
-                return Globals.game_actors[num2].name;
+                int actor_id = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
+                return Globals.game_actors[actor_id].name;
             });
             regEx = new Regex(@"\\C\[([0-9]+)\]");
             result = regEx.Replace(result, delegate(Match m)
             {
-                int num3 = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
+                int color_index = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
                 // The colour code becomes \x0001 followed by exactly two digits, because
                 // update_message reads two characters. For example, 7 becomes "07".
-                return "\x0001" + ((num3 < 10) ? "0" : "") + num3.ToString();
+                return "\x0001" + ((color_index < 10) ? "0" : "") + color_index.ToString();
             });
             regEx = new Regex(@"\\I\[([0-9]+)\]");
             result = regEx.Replace(result, delegate(Match m)
             {
-                int num3 = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
+                int icon_index = int.Parse(m.Value.Remove(0, 3).Remove(m.Length - 4, 1));
                 // The code becomes a tab followed by the number padded to four digits. For
                 // example, 5 becomes "0005".
-                return "\t" + ((num3 < 10) ? "000" : ((num3 < 100) ? "00" : ((num3 < 1000) ? "0" : ""))) + num3.ToString();
+                return "\t" + ((icon_index < 10) ? "000" : ((icon_index < 100) ? "00" : ((icon_index < 1000) ? "0" : ""))) + icon_index.ToString();
             });
             ContinueParsing(ref regEx, ref result);
         }
@@ -287,13 +287,13 @@ namespace Spyleaks_Xna
 
         public void reset_window()
         {
-            int num = this.position;
+            int last_position = this.position;
             this.background = Globals.game_message.background;
             this.position = Globals.game_message.position;
             // Layout and font change only when the position changes. Position 1 uses the normal
             // font in white at width 440; positions 0 and 2 use font 1 in black at width 408, at
             // the top or bottom of the screen.
-            if (this.position != num)
+            if (this.position != last_position)
             {
                 switch (this.position)
                 {
@@ -342,7 +342,7 @@ namespace Spyleaks_Xna
 
         public void update_message()
         {
-            int e;
+            int char_width;
             while (true)
             {
                 if (this.text == "")
@@ -412,8 +412,8 @@ namespace Spyleaks_Xna
                         break;
                     default:
                         this.contents.draw_text(this.contents_x, this.contents_y, 40, this.WLH, Convert.ToString(c));
-                        e = this.contents.text_size(Convert.ToString(c)).width;
-                        this.contents_x += e;
+                        char_width = this.contents.text_size(Convert.ToString(c)).width;
+                        this.contents_x += char_width;
                         break;
                 }
                 // Draws one character per frame unless fast mode or a line shown instantly is on.
@@ -455,10 +455,10 @@ namespace Spyleaks_Xna
         {
             if (this.index >= 0)
             {
-                int num = 0;
+                int x = 0;
                 // Cursor rows start at choice_start, because choices follow the text lines.
-                int num2 = (Globals.game_message.choice_start + this.index) * this.WLH;
-                cursor_rect.set(num, num2, this.contents.width - num, this.WLH);
+                int y = (Globals.game_message.choice_start + this.index) * this.WLH;
+                cursor_rect.set(x, y, this.contents.width - x, this.WLH);
             }
             else
             {

@@ -232,7 +232,7 @@ namespace Spyleaks_Xna
             base.update();
             if (this.cursor_movable)
             {
-                int num = this._index;
+                int last_index = this._index;
                 // Wrapping is allowed only when the key was just pressed, so holding a key stops
                 // at the ends of the list.
                 if (Input.repeat(Command.DOWN))
@@ -260,7 +260,7 @@ namespace Spyleaks_Xna
                     this.cursor_pageup();
                 }
                 // One cursor sound per frame at most, and only if the index actually changed.
-                if (this._index != num)
+                if (this._index != last_index)
                 {
                     Sound.play_cursor();
                 }
@@ -277,14 +277,14 @@ namespace Spyleaks_Xna
             else
             {
                 // Scrolls just enough to keep the selected row visible before placing the cursor.
-                int num = this._index / this.column_max;
-                if (num < this.top_row)
+                int row = this._index / this.column_max;
+                if (row < this.top_row)
                 {
-                    this.top_row = num;
+                    this.top_row = row;
                 }
-                if (num > this.bottom_row)
+                if (row > this.bottom_row)
                 {
-                    this.bottom_row = num;
+                    this.bottom_row = row;
                 }
                 Rect rect = this.item_rect(this._index);
                 rect.y -= this.oy;

@@ -4,12 +4,11 @@ namespace RGSS_XNA
 {
     class Marshal
     {
-        internal static Map load_data(string p)
+        internal static Map load_data(string file_name)
         {
             // Strips ".rvdata2" and adds the "Map" prefix, so "001.rvdata2" loads "Map001".
-            string s = p.Replace(".rvdata2", "");
-            Map result = Cache.load_data<Map>("Map" + s);
-            return result;
+            string map_number = file_name.Replace(".rvdata2", "");
+            return Cache.load_data<Map>("Map" + map_number);
         }
         
     }

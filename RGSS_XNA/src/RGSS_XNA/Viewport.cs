@@ -343,7 +343,6 @@ namespace RGSS_XNA
                     if (window.opacity > 0)
                     {
                         opacity = window.opacity;
-                        Microsoft.Xna.Framework.Color opacity_c = new Color(opacity, opacity, opacity, opacity);
                         Graphics.SpriteBatch.Draw(window.backTex, window.pos * scale + top_left_v2, null, c, 0,
                             Microsoft.Xna.Framework.Vector2.Zero, scale, SpriteEffects.None, 0f);
                     }
